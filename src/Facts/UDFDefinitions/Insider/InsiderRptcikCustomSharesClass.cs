@@ -1,0 +1,205 @@
+using ExcelDna.Documentation;
+using ExcelDna.Integration;
+using Newtonsoft.Json;
+using System;
+using System.ComponentModel;
+
+namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
+{
+    /// <summary>
+    /// This Excel function (UDF) will return
+    /// the Total # Shares in Insider Transactions by specified date range and specified Insiders.
+    /// This UDF will return a value for a single Ticker symbol.
+    /// </summary>
+    public static class InsiderRptcikCustomSharesClass
+    {
+        [ExcelFunctionDoc(
+            Name = "IS_InsiderRptcikCustomShares",
+            Category = "Verity Insider",
+            Description = "The total shares of insider transactions at the company for the selected transaction types and more " +
+                          "for a defined date range, based on the specific Insiders (RPTCIKs) included in the formula.",
+            Summary = "Full Summary Description",
+            Returns = "Double",
+            Remarks = "Usage Comments",
+            HelpTopic = "https://www.help-portal.example/download.php?id=1195",
+            IsVolatile = false,
+            IsMacroType = true)]
+
+        [Validate]
+        [UpdateDate]
+        public static object InsiderRptcikCustomShares(
+            [ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")] string ticker,
+            [ExcelArgument(Description = "Enter \"P\" for Buy, \"S\" for Sell, \"M\" for Ex-Sell - you can also combine letters, i.e. \"PM\", \"SM\"")] string types,
+            [ExcelArgument(Description = "Enter \"I\" to include 10b5-1 transactions, \"E\" to exclude 10b5-1 transactions, \"O\" for only 10b5-1 transactions")] string tenb5,
+            [OptionalFactParameter]
+            [ExcelArgument(Description = "Enter the ID of the Insider or Fund - see Help Docs for more on where to find this value on Verity")] string rptcikTypes,
+           [OptionalFactParameter]
+            [ExcelArgument(Description = "Enter \"I\" to include these transactions, \"E\" to exclude them - Non-Discretionary transactions include expiring options, margin- and divorce-related transactions")] string nonDiscretionary,
+           [OptionalFactParameter]
+            [DateFactParameter]
+            [ExcelArgument(Description = "Enter \"YYYY-MM-DD\" or reference a cell with a date - this is the start date of the range for your total")] object startDate,
+           [OptionalFactParameter]
+            [DateFactParameter]
+            [ExcelArgument(Description = "Enter \"YYYY-MM-DD\" or reference a cell with a date - this is the end date of your range - leave blank to use yesterday's date")] object endDate)
+        {
+            // FunctionWizard check
+            // Check: If we are only using the function to return data to the function wizard,
+            // we will return early to improve performance.
+            var functionCaller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
+            // A non-null value here means Excel is showing the function wizard or the user is not
+            // signed in, and that value is returned in place of a request so no batch entry is
+            // ever made for it.
+            var returnValue = FactUdf.HandleFunctionWizardAndNoAuthentication(functionCaller);
+            if (returnValue != null)
+            {
+                return returnValue;
+            }
+
+            // Insight: Current application instance
+            var application = AddIn.GetRalvoNorApplication();
+            // The sheet name comes back in the form Excel gives it, with the workbook part inside
+            // it; the regex's first group pulls out that part so the request is batched under its
+            // own workbook.
+            var worksheetName = (string)XlCall.Excel(XlCall.xlSheetNm, functionCaller);
+            // If the regex does not match, Groups[1].Value is an empty string and the request is
+            // batched under that empty workbook name.
+            var workbookName = application.WorkbookNameRegex.Match(worksheetName).Groups[1].Value;
+
+            // This order must match the constructor of FactInsiderRptcikCustomShares (ticker,
+            // types, tenb5, rptcikTypes, nonDiscretionary, startDate, endDate), since the batch
+            // builds the request from these values by position.
+            object[] parameters = new Object[]
+                    {ticker, types, tenb5, rptcikTypes, nonDiscretionary, startDate, endDate};
+
+            // Ask the BatchRunner to return this request from the Batch
+            object result = FactUdf.BatchRunner.Run(workbookName,
+              FactIdentities.FactUdfNameEnum.FactInsiderRptcikCustomShares,
+              parameters);
+
+            // Process: an #N/A result is returned without the caller reference
+            if (result is ExcelError error && error == ExcelError.ExcelErrorNA)
+            {
+                // #N/A is handed back with no caller, so the cell is not tied to a caller
+                // reference for that result.
+                return FactUdf.ReturnHelper(result, null);
+            }
+
+            // Return value to spreadsheet
+            return FactUdf.ReturnHelper(result, functionCaller);
+        }
+
+    }
+
+    // This represents the JSON request inside that is sent to the server
+    public class FactInsiderRptcikCustomShares : FactRequest
+    {
+        /// <summary>
+        /// Required.Always makes serialization fail rather than send a request without a fact id.
+        /// </summary>
+        [JsonProperty("factId", Required = Required.Always)]
+        public readonly long FactId;
+
+        public FactInsiderRptcikCustomShares(string requestId,
+            string ticker,
+            string txntypes,
+            string tenb5,
+            string rptcikTypes,
+            string nonDiscretionary,
+            object startDate,
+            object endDate
+            )
+        {
+            // The id is looked up by this class's own name, so renaming the class changes which
+            // fact id is sent.
+            FactId = FactIdentities.GetFactId(GetType().Name);
+            RequestId = requestId;
+            Ticker = ticker;
+            TxnTypes = txntypes;
+            Tenb5 = tenb5;
+            RptcikTypes = rptcikTypes;
+            NonDiscretionary = nonDiscretionary;
+            // Excel passes a blank cell as ExcelEmpty and a left-out argument as ExcelMissing;
+            // both, like null, become a null StartDate so no start date is set.
+            if (startDate == null || startDate == (object)ExcelEmpty.Value || startDate == (object)ExcelMissing.Value)
+            {
+                StartDate = null;
+            }
+            else
+            {
+                // Any other value is cast straight to DateTime; this cast throws if the argument
+                // arrived as something else, such as a text string or a number.
+                StartDate = (DateTime)startDate;
+            }
+            // Same rule as the start date: null, a blank cell or an omitted argument all give a
+            // null EndDate.
+            if (endDate == null || endDate == (object)ExcelEmpty.Value || endDate == (object)ExcelMissing.Value)
+            {
+                EndDate = null;
+            }
+            else
+            {
+                // As with the start date, anything that is not one of those three values must
+                // already be a DateTime here or the cast throws.
+                EndDate = (DateTime)endDate;
+            }
+        }
+
+        /// <summary>
+        /// The request id is sent with the request, and returned as is with the response. Used for tracking.
+        /// </summary>
+        [JsonProperty("requestId", Required = Required.Always)]
+        public string RequestId { get; private set; }
+
+        /// <summary>
+        /// A stock ticker symbol.
+        /// </summary>
+        [JsonProperty("ticker")]
+        public string Ticker { get; set; }
+
+        /// <summary>
+        /// The transaction type codes to include, i.e. "P", "S", "M" or combinations of them
+        /// </summary>
+        [DefaultValue("")]
+        [JsonProperty("txntypes")]
+        public string TxnTypes { get; set; }
+
+        /// <summary>
+        /// Whether or not to include 10b5-1 transactions
+        /// </summary>
+        [DefaultValue("")]
+        [JsonProperty("tenb5")]
+        public string Tenb5 { get; set; }
+
+        /// <summary>
+        /// RPTCIK is the lookup number of the owner filing the transaction at the company.
+        /// Use this field to total the transactions of the insiders you're interested in.
+        /// </summary>
+        [DefaultValue("")]
+        [JsonProperty("rptcik")]
+        public string RptcikTypes { get; set; }
+
+        /// <summary>
+        /// whether or not to include non-discretionary transactions, which include
+        /// expiring options, margin-, and divorce-related transactions
+        /// </summary>
+        [DefaultValue("")]
+        [JsonProperty("nondisc")]
+        public string NonDiscretionary { get; set; }
+
+        /// <summary>
+        /// Start date of timeframe to include these transaction
+        /// </summary>
+        [DefaultValue(null)]
+        [JsonProperty("begdate")]
+        public DateTime? StartDate { get; set; }
+
+        /// <summary>
+        /// End date of timeframe to include these transaction
+        /// </summary>
+        [DefaultValue(null)]
+        [JsonProperty("enddate")]
+        public DateTime? EndDate { get; set; }
+    }
+
+
+}

@@ -1,0 +1,87 @@
+#pragma warning disable 108 // new keyword hiding
+
+namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SecFilings
+{
+    using System;
+    using ExcelDna.Documentation;
+    using ExcelDna.Integration;
+    using global::Facts.Definitions;
+    using Newtonsoft.Json;
+#pragma warning restore 108
+    /// <summary>
+    /// Excel function that returns the annual filing date for a ticker and year.
+    /// </summary>
+    public static class Sec10KDateClass
+    {
+        [ExcelFunctionDoc(
+            Name = "IS_Sec10KDate",
+            Category = "Verity SEC Filings",
+            Description = "The date of the most recent 10-K filing for the company. The result is linked to the filing on Verity.",
+            Summary = "Full Summary Description",
+            Returns = "Double",
+            Remarks = "Usage Comments",
+            HelpTopic = "https://www.vendor.example/download.php?id=1195",
+            IsVolatile = false,
+            IsMacroType = true)]
+        public static object Sec10KDate(
+            [ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")] string ticker,
+            [ExcelArgument(Description = "Enter as 2017 or reference a cell with a year - the formula will reference this year.")] string year)
+        {
+            var functionCall = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
+            
+            var returnValue = FactUdf.HandleFunctionWizardAndNoAuthentication(functionCall);
+            
+            if (returnValue != null)
+            {
+                return returnValue;
+            }
+            
+            var file = ((string) XlCall.Excel(XlCall.xlSheetNm, functionCall));
+            
+            // The workbook name from regex group one keys the batch this request joins.
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(file).Groups[1].Value;
+            
+            var analysisTypeArguments = new object[] { ticker, year};
+
+            var facts = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactSec10KDate, analysisTypeArguments);
+            
+            // A #N/A result is returned without the calling cell reference.
+            if (facts is ExcelError value && value == ExcelError.ExcelErrorNA)
+            {
+                return FactUdf.ReturnHelper(facts, null);
+            }
+
+            return FactUdf.ReturnHelper(facts, functionCall);
+        }
+    }
+
+    /// <summary>
+    /// Request body for the filing date; its class name determines the fact id.
+    /// </summary>
+    public class FactSec10KDate : FactRequest
+    {
+        [JsonProperty("factId", Required = Required.Always)]
+        public readonly long FactId;
+        [JsonProperty("requestId", Required = Required.Always)]
+        public string RequestId { get; private set; }
+       
+        [JsonProperty("ticker")]
+        public string Ticker { get; set; }
+       
+        /// <summary>
+        /// The year goes out under the JSON name "period", not "year".
+        /// </summary>
+        [JsonProperty("period")]
+        public string Year { get; set; }
+        
+        public FactSec10KDate(string requestId, string ticker, string year)
+        {
+            // The fact id is resolved from this type's name, so renaming the class changes the
+            // lookup.
+            this.FactId = FactIdentities.GetFactId(GetType().Name);
+            this.RequestId = requestId;
+            this.Ticker = ticker;
+            this.Year = year;
+        }
+    }
+}
