@@ -133,7 +133,7 @@ namespace RalvoNor.Addin.Excel
             }
             else
             {
-                RalvoNorFolderPath = Path.Combine(excelUserFolderPath, Resources.SlaveAddinFolder);
+                RalvoNorFolderPath = Path.Combine(excelUserFolderPath, Resources.SlaveAddinFolder + @"\");
             }
 
             

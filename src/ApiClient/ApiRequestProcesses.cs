@@ -1,5 +1,4 @@
 using Common.Logging;
-using RalvoNor.Addin.Excel.UserInterface;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;

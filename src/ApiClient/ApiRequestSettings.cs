@@ -1,5 +1,4 @@
 using RalvoNor.Addin.Excel.Authentication;
-using RalvoNor.Addin.Excel.UserInterface;
 using System.Net.Http;
 using Common.Logging;
 using System;

@@ -33,7 +33,7 @@ namespace RalvoNor.Addin.Excel.ApiClient
 		/// </summary>
 		internal void HandleResponse()
 		{
-			if (Status == AuthenticationResponseStatusEnum.ExistingToken)
+			if (Status == AuthenticationResponseStatusEnum.Ok)
 			{
 				BatchSettings?.UpdateFactBatchParameters();
 			}

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using ExcelDna.Integration;
 using RalvoNor.Addin.Excel.ApiClient;
-using RalvoNor.Addin.Excel.UI.MyRibbon;
+using static RalvoNor.Addin.Excel.UI.MyRibbon;
 
 namespace RalvoNor.Addin.Excel.Domain
 {

@@ -1,6 +1,6 @@
 using ExcelDna.Integration;
 using RalvoNor.Addin.Excel.ApiClient;
-using RalvoNor.Addin.Excel.Facts.UDFDefinitions.FactIdentities;
+using static RalvoNor.Addin.Excel.Facts.UDFDefinitions.FactIdentities;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

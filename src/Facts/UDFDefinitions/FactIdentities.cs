@@ -28,6 +28,8 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions
     /// </summary>
     class FactIdentities
     {
+        internal const string FundFactUDFCategory = "Verity Fund";
+        internal const string FundFactUDFHelpTopic = "https://help.example/download.php?id=1195";
 
         /// <summary>
         /// Turns one batch of pending worksheet calls into a single FactBatchRequest and awaits the

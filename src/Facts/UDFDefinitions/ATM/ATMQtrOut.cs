@@ -5,8 +5,6 @@ using ExcelDna.Integration;
 using RalvoNor.Addin.Excel;
 using Newtonsoft.Json;
 using ExcelDna.Documentation;
-using static RalvoNor.Addin.Excel.Utility.ExtensionMethods;
-using RalvoNor.Addin.Excel.Utility;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.ATM
 {

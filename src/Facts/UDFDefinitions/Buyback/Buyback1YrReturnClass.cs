@@ -12,16 +12,9 @@
     public static class Buyback1YrReturnClass
     {
         [
-        ExcelFunction(ExcelFunctionAttribute.FUNCTION_PREFIX + nameof(Buyback1YrReturn),
-        ExcelFunctionAttribute.ATTRIBUTE_DESCRIPTION,
-        ExcelFunctionAttribute.ATTRIBUTE_CATEGORY,
-        ExcelFunctionAttribute.ATTRIBUTE_HELP_URL,
         // Macro type function that needs to block waiting for server response.
         // xlfCaller, xlfNow and anything that has side-effects.
         // Not volatile per se, just while waiting for the server result.
-        ExcelFunctionAttribute.ATTRIBUTE_IS_VOLATILE,
-        ExcelFunctionAttribute.ATTRIBUTE_IS_MACRO_TYPE
-        ),
         ExcelFunctionDoc(
             Name = "IS_Buyback1YrReturn",
             Description = "We take the average price of buyback for the quarter versus the close price 252 trading days (1-year) from the calendar quarter end that we estimate the buyback occurred. This allows us to calculate a return for each quarter. We then take the weighted average of all of the 1-year returns. So a quarter that has a $100M repurchase will have more weight than a quarter with a $25M repurchase. Only quarters that have the return length are eligible, so recent buyback activity would not be included in the total.",
@@ -60,7 +53,7 @@
                 ticker,
             };
 
-            var result = FactUdf.BatchRunner.Run(sheetName, Concerns.FactIdentities.FactUdfNameEnum.FactBuyback1YrReturn,
+            var result = FactUdf.BatchRunner.Run(sheetName, FactIdentities.FactUdfNameEnum.FactBuyback1YrReturn,
                 parameters);
 
             // #N/A is returned without the caller; other errors go through the caller overload.

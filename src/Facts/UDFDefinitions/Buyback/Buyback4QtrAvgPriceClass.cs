@@ -10,16 +10,9 @@
     public static class Buyback4QtrAvgPriceClass
     {
         [
-        ExcelFunction(ExcelFunctionAttribute.FUNCTION_PREFIX + nameof(Buyback4QtrAvgPrice),
-        ExcelFunctionAttribute.ATTRIBUTE_DESCRIPTION,
-        ExcelFunctionAttribute.ATTRIBUTE_CATEGORY,
-        ExcelFunctionAttribute.ATTRIBUTE_HELP_URL,
         // Macro type function that needs to block waiting for server response.
         // xlfCaller, xlfNow and anything that has side-effects.
         // Not volatile per se, just while waiting for the server result.
-        ExcelFunctionAttribute.ATTRIBUTE_IS_VOLATILE,
-        ExcelFunctionAttribute.ATTRIBUTE_IS_MACRO_TYPE
-        ),
         ExcelFunctionDoc(
             Name = "IS_Buyback4QtrAvgPrice",
             Description = "The average price paid for all buyback purchases within the latest four calendar quarters.",
@@ -57,7 +50,7 @@
                 ticker,
             };
 
-            var result = FactUdf.BatchRunner.Run(sheetName, Concerns.FactIdentities.FactUdfNameEnum.FactBuyback4QtrAvgPrice,
+            var result = FactUdf.BatchRunner.Run(sheetName, FactIdentities.FactUdfNameEnum.FactBuyback4QtrAvgPrice,
                 parameters);
 
             // #N/A is returned without the caller; everything else uses the caller overload.

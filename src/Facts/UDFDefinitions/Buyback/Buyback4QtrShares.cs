@@ -1,6 +1,5 @@
 using ExcelDna.Documentation;
 using ExcelDna.Integration;
-using RalvoNor.Addin.Excel.MTDarts;
 using Newtonsoft.Json;
 using PostSharp.Patterns.Diagnostics;
 using System.Text.RegularExpressions;
@@ -16,7 +15,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
         Summary = "Full Summary Description",
         Returns = "Double",
         Remarks = "Usage Comments",
-        HelpTopic = "https://downloads.example/download.php?id=" + 1195,
+        HelpTopic = "https://downloads.example/download.php?id=1195",
         IsVolatile = false,
         IsMacroType = true)]
 

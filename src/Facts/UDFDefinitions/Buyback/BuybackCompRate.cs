@@ -1,6 +1,5 @@
 using ExcelDna.Documentation;
 using ExcelDna.Integration;
-using RalvoNor.Addin.Excel.MTDarts;
 using Newtonsoft.Json;
 using PostSharp.Patterns.Diagnostics;
 using System.Text.RegularExpressions;
@@ -16,7 +15,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
         Summary = "This metric shows the percentage of the total buyback authorization that has been utilized. A value of 90% means that the company has bought back 90% of its buyback authorization since 2004. A lower completion rate is not necessarily a negative view.",
         Returns = "Double",
         Remarks = "Usage Comments",
-        HelpTopic = "https://downloads.example/download.php?id=" + 1195,
+        HelpTopic = "https://downloads.example/download.php?id=1195",
         IsVolatile = false,
         IsMacroType = true)]
 

@@ -1,6 +1,5 @@
 using ExcelDna.Documentation;
 using ExcelDna.Integration;
-using RalvoNor.Addin.Excel.MTDarts;
 using Newtonsoft.Json;
 using PostSharp.Patterns.Diagnostics;
 using System.Text.RegularExpressions;
@@ -16,7 +15,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
         Summary = "This metric measures the percentage of shares bought back that actually reduced the shares outstanding. A ratio of 0.50 means that for every two shares bought back, the shares outstanding was reduced by one; (-9999) indicates under review.", 
         Returns = "Double",
         Remarks = "Usage Comments",
-        HelpTopic = "https://downloads.example/download.php?id=" + 1195,
+        HelpTopic = "https://downloads.example/download.php?id=1195",
         IsVolatile = false,
         IsMacroType = true)]
 

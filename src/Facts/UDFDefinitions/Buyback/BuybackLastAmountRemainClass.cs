@@ -1,12 +1,8 @@
 using ExcelDna.Documentation;
 using ExcelDna.Integration;
-using RalvoNor.Addin.Excel.Facts.FactIdentities;
-using RalvoNor.Addin.Excel.Facts.UDFClasses;
-using RalvoNor.Addin.Excel.PostSharp;
-using RalvoNor.Addin.Excel.PostSharp.CustomAttributes;
-using RalvoNor.Addin.Monitoring.Telemetry.UDFMonitoring;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;
+using PostSharp.Patterns.Diagnostics;
 using System;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback {
@@ -15,7 +11,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback {
         /// Buyback defined udf.
         /// </summary>
         /// <param name="ticker">Stock Ticker..</param>
-        [CustomLogSuccessAspect]
+        [Log]
         [ExcelFunctionDoc(Name = "IS_BuybackLastAmountRemain",
                   Category = "Verity Buybacks",
                   Description = "The dollar value remaining on all open buyback plans for the company. Variable plans denoted using (–1).",

@@ -1,13 +1,8 @@
 using ExcelDna.Documentation;
 using ExcelDna.Integration;
-using RalvoNor.Addin.Excel.Facts.FactIdentities;
-using RalvoNor.Addin.Excel.Facts.UDFClasses;
-using RalvoNor.Addin.Excel.Helpers;
-using RalvoNor.Addin.Excel.PostSharp;
-using RalvoNor.Addin.Excel.PostSharp.CustomAttributes;
-using RalvoNor.Addin.Monitoring.Telemetry.UDFMonitoring;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;
+using PostSharp.Patterns.Diagnostics;
 using System;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback {
@@ -16,7 +11,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback {
         /// Buyback defined udf.
         /// </summary>
         /// <param name="ticker">Stock Ticker..</param>
-        [CustomLogSuccessAspect]
+        [Log]
         [ExcelFunctionDoc(Name = "IS_BuybackLastAvgPrice",
                   Category = "Verity Buybacks",
                   Description = "The average price the company paid for shares in the most recent quarterly buyback.",

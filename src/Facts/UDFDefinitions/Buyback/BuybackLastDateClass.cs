@@ -1,23 +1,14 @@
 using ExcelDna.Documentation;
 using ExcelDna.Integration;
 using ExcelDna.Integration.CustomUI;
-using RalvoNor.Addin.Excel.Facts.UDFClasses;
-using RalvoNor.Addin.Excel.Helpers;
-using RalvoNor.Addin.Excel.PostSharp;
-using RalvoNor.Addin.Excel.PostSharp.CustomAttributes;
-using RalvoNor.Addin.Monitoring.Telemetry.UDFMonitoring;
 using Microsoft.CSharp.RuntimeBinder;
 using ExcelDna.Integration.Rtd;
-using RalvoNor.Addin.Excel.Facts.FactIdentities;
 using System.Dynamic;
 using Newtonsoft.Json;
-using RalvoNor.Addin.Excel.Facts.SqlServer.Results;
+using PostSharp.Patterns.Diagnostics;
 using System.Web;
-using Remember.API.Models;
-using RalvoNor.Addin.Excel.BaseAddInParts;
 using System.ComponentModel;
 using System.Timers;
-using Remember.API.Responses;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback {
     public static class BuybackLastDateClass {
@@ -25,7 +16,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback {
         /// Buyback defined udf.
         /// </summary>
         /// <param name="ticker">Stock Ticker..</param>
-        [CustomLogSuccessAspect]
+        [Log]
         [ExcelFunctionDoc(Name = "IS_BuybackLastDate",
                   Category = "Verity Buybacks",
                   Description = "Most Recent Buyback Disclosure: The disclosure date of the most recent quarterly buyback.",

@@ -24,7 +24,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
             HelpTopic = "https://help.vendor.example/download.php?id=1195",
             IsVolatile = false,
             IsMacroType = true)]
-        [FactFunctionParameterValidationAndAuthentication]
+        [ValidateParameters]
         public static object BuybackQtrValue([ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")] string ticker,
             [ExcelArgument(Description = "Enter Quarter of the desired period - must be input as \"QX'YY\"")] [QuarterFactParameter] string quarter)
         {

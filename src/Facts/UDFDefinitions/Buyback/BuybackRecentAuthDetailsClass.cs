@@ -23,7 +23,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
             HelpTopic = "https://help.vendor.example/download.php?id=1195",
             IsVolatile = false,
             IsMacroType = true)]
-        [FactFunctionParameterValidationAndAuthentication]
+        [ValidateParameters]
         public static object BuybackRecentAuthDetails([ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")] string ticker,
             [ExcelArgument(Description = "Enter the number of Days to look back for activity")][OptionalFactParameter()][DayFactParameter] string days)
         {

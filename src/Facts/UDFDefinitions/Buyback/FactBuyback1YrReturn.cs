@@ -11,7 +11,7 @@
         {
                       // The fact id comes from the type name, so renaming this class changes the
                       // request.
-                      FactId = Concerns.FactIdentities.GetFactId(this.GetType().Name);
+                      FactId = FactIdentities.GetFactId(this.GetType().Name);
             RequestId = requestId;
             Ticker = ticker;
         }

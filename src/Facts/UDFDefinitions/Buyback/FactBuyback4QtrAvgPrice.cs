@@ -11,7 +11,7 @@
         {
                       // The fact id is found by type name, so this class name must stay in step
                       // with the fact identities.
-                      FactId = Concerns.FactIdentities.GetFactId(this.GetType().Name);
+                      FactId = FactIdentities.GetFactId(this.GetType().Name);
             RequestId = requestId;
             Ticker = ticker;
         }

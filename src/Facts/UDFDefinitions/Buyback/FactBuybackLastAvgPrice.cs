@@ -1,7 +1,4 @@
-using RalvoNor.Addin.Excel.Facts.FactIdentities;
-using RalvoNor.Addin.Excel.Facts.UDFClasses;
 using Newtonsoft.Json;
-using Remember.API.Models;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback {
     /// <summary>

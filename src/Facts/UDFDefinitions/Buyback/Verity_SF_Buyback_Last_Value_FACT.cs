@@ -2,7 +2,6 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
 {
     using ExcelDna.Documentation;
     using ExcelDna.Integration;
-    using RalvoNor.Globalization;
     using Newtonsoft.Json;
     using PostSharp.Patterns.Diagnostics;
     using System;
@@ -23,7 +22,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
                         , IsVolatile = false
                         , IsMacroType = true)]
         [Log(AttributeExclude = true)]
-        public static object BuybackLastValue([ExcelArgument(Description = ExcelDescriptions.TICKER_DESC)] String ticker)
+        public static object BuybackLastValue([ExcelArgument(Description = ArgumentDescriptionConstants.TickerDescription)] String ticker)
         {
             object ret;
             var reference = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;

@@ -1,13 +1,10 @@
 using ExcelDna.Integration;
-using RalvoNor.Addin.Excel.Facts.Helpers.Serialize;
-using RalvoNor.Addin.Excel.Facts.Helpers;
 using System;
 using Newtonsoft.Json;
 using System.ComponentModel;
 using ExcelDna.Documentation;
-using RalvoNor.Addin.Excel.Facts.UDFDefinitions.Registration;
 using System.Runtime.CompilerServices;
-using static RalvoNor.Addin.Excel.Facts.Helpers.FactIdentities;
+using static RalvoNor.Addin.Excel.Facts.UDFDefinitions.FactIdentities;
 using RalvoNor.Addin.Excel.Facts.ArrayResizer;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.EarningsTranscript

@@ -10,16 +10,9 @@
     public static class EarningsTranscriptDateClass
     {
         [
-        ExcelFunction(ExcelFunctionAttribute.FUNCTION_PREFIX + nameof(EarningsTranscriptDate),
-        ExcelFunctionAttribute.ATTRIBUTE_DESCRIPTION,
-        ExcelFunctionAttribute.ATTRIBUTE_CATEGORY,
-        ExcelFunctionAttribute.ATTRIBUTE_HELP_URL,
         // Macro type function that needs to block waiting for server response.
         // xlfCaller, xlfNow and anything that has side-effects.
         // Not volatile per se, just while waiting for the server result.
-        ExcelFunctionAttribute.ATTRIBUTE_IS_VOLATILE,
-        ExcelFunctionAttribute.ATTRIBUTE_IS_MACRO_TYPE
-        ),
         ExcelFunctionDoc(
             Name = "IS_EarningsTranscriptDate",
             Description = "The date of the most recent Earnings Transcript.",
@@ -69,7 +62,7 @@
                 quarter
             };
 
-            var result = FactUdf.BatchRunner.Run(sheetName, Concerns.FactIdentities.FactUdfNameEnum.FactEarningsTranscriptDate,
+            var result = FactUdf.BatchRunner.Run(sheetName, FactIdentities.FactUdfNameEnum.FactEarningsTranscriptDate,
                 parameters);
 
             // #N/A is returned without the caller, so it is not tied to the cell; every other

@@ -10,16 +10,9 @@
     public static class EarningsTranscriptSentimentClass
     {
         [
-        ExcelFunction(ExcelFunctionAttribute.FUNCTION_PREFIX + nameof(EarningsTranscriptSentiment),
-        ExcelFunctionAttribute.ATTRIBUTE_DESCRIPTION,
-        ExcelFunctionAttribute.ATTRIBUTE_CATEGORY,
-        ExcelFunctionAttribute.ATTRIBUTE_HELP_URL,
         // Macro type function that needs to block waiting for server response.
         // xlfCaller, xlfNow and anything that has side-effects.
         // Not volatile per se, just while waiting for the server result.
-        ExcelFunctionAttribute.ATTRIBUTE_IS_VOLATILE,
-        ExcelFunctionAttribute.ATTRIBUTE_IS_MACRO_TYPE
-        ),
         ExcelFunctionDoc(
             Name = "IS_EarningsTranscriptSentiment",
             Description = "Overall sentiment of the Transcript. If FiscalQuarter is not specified it returns the most recent.",
@@ -62,7 +55,7 @@
                 quarter
             };
 
-            var result = FactUdf.BatchRunner.Run(sheetName, Concerns.FactIdentities.FactUdfNameEnum.FactEarningsTranscriptSentiment,
+            var result = FactUdf.BatchRunner.Run(sheetName, FactIdentities.FactUdfNameEnum.FactEarningsTranscriptSentiment,
                 parameters);
 
             // #N/A skips both the caller overload and the resize step.

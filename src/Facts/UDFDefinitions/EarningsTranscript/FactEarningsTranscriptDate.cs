@@ -11,7 +11,7 @@
         {
                       // The fact id is looked up by class name, so renaming this class changes the
                       // id that gets sent.
-                      FactId = Concerns.FactIdentities.GetFactId(this.GetType().Name);
+                      FactId = FactIdentities.GetFactId(this.GetType().Name);
             RequestId = requestId;
             Ticker = ticker;
             Quarter = quarter;

@@ -11,7 +11,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.EarningsTranscript
         {
                       // The id is looked up by type name, so the class name has to stay in step
                       // with the fact identities.
-                      FactId = Concerns.FactIdentities.GetFactId(this.GetType().Name);
+                      FactId = FactIdentities.GetFactId(this.GetType().Name);
             RequestId = requestId;
             Ticker = ticker;
             Quarter = quarter;

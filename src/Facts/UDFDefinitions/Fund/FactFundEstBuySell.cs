@@ -3,7 +3,6 @@ using ExcelDna.Documentation;
 using ExcelDna.Integration;
 using Newtonsoft.Json;
 using PostSharp.Extensibility;
-using RalvoNor.Addin.Common;
 
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Fund

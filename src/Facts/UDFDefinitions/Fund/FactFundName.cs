@@ -2,7 +2,6 @@ using ExcelDna.Documentation;
 using ExcelDna.Integration;
 using Newtonsoft.Json;
 using PostSharp.Extensibility;
-using RalvoNor.Addin.Common;
 using Microsoft.VisualBasic;
 
 

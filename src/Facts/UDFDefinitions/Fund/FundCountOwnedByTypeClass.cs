@@ -24,7 +24,7 @@ public static class FundCountOwnedByTypeClass
         Remarks = "Usage Comments",
         HelpTopic = "https://www.help-portal.example/download.php?id=1195"
     )]
-    [OnMethodInvokeAspect]
+    [DefaultParameters]
     public static object FundCountOwnedByType(
         [ExcelArgument(Description =
             "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")]

@@ -1,11 +1,8 @@
 using ExcelDna.Integration;
-using RalvoNor.Addin.Excel.Facts.Helpers.Serialize;
-using RalvoNor.Addin.Excel.Facts.Helpers;
 using System;
 using Newtonsoft.Json;
 using ExcelDna.Documentation;
-using RalvoNor.Addin.Excel.Facts.UDFDefinitions.Registration;
-using static RalvoNor.Addin.Excel.Facts.Helpers.FactIdentities;
+using static RalvoNor.Addin.Excel.Facts.UDFDefinitions.FactIdentities;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Fund
 {

@@ -1,13 +1,10 @@
 using ExcelDna.Integration;
 using RalvoNor.Addin.Excel.Facts;
-using RalvoNor.Addin.Excel.Facts.Helpers.Serialize;
-using RalvoNor.Addin.Excel.Facts.Helpers;
 using System;
 using Newtonsoft.Json;
 using System.ComponentModel;
 using ExcelDna.Documentation;
-using RalvoNor.Addin.Excel.Facts.UDFDefinitions.Registration;
-using static RalvoNor.Addin.Excel.Facts.Helpers.FactIdentities;
+using static RalvoNor.Addin.Excel.Facts.UDFDefinitions.FactIdentities;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Fund
 {

@@ -2,7 +2,7 @@ using System.ComponentModel;
 using ExcelDna.Documentation;
 using ExcelDna.Integration;
 using Newtonsoft.Json;
-using static RalvoNor.Addin.Excel.Facts.FactIdentities;
+using static RalvoNor.Addin.Excel.Facts.UDFDefinitions.FactIdentities;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Fund
 {

@@ -4,8 +4,8 @@ using ExcelDna.Integration;
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.General
 {
     /// <summary>
-    /// Excel entry point for IS_LowQuarterPrice; Validate and QuarterFactParameter are attributes
-    /// on the method and argument, and the quarter text goes on as typed.
+    /// Excel entry point for IS_LowQuarterPrice; ValidateParameters and QuarterFactParameter are
+    /// attributes on the method and argument, and the quarter text goes on as typed.
     /// </summary>
     public static class LowQuarterPriceClass
     {
@@ -17,7 +17,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.General
             IsVolatile = false,
             IsMacroType = true
             )]
-        [Validate]
+        [ValidateParameters]
         public static object LowQuarterPrice([ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")] string ticker,
                                                 [ExcelArgument(Description = "Enter Quarter of the desired period - must be input as \"QX'YY\"")] [QuarterFactParameter] string quarter)
         {

@@ -17,8 +17,8 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.General
             IsVolatile = false,
             IsMacroType = true
             )]
-        [Validate]
-        [UpdateDate]
+        [ValidateParameters]
+        [UpdateExcelDateParameters]
         public static object MarketCap([ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")] string ticker, 
                                         [ExcelArgument(Description = "Enter \"YYYY-MM-DD\" or reference a cell with a date - the formula will reference this date.")] [OptionalFactParameter] [DateFactParameter] object date)
         {

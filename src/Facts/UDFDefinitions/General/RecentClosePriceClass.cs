@@ -17,7 +17,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.General
             IsVolatile = false,
             IsMacroType = true
         )]
-        [Validate]
+        [ValidateParameters]
         public static object RecentClosePrice([ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")] string ticker)
         {
             var caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference; //get a reference to the caller cell we need this to write the fact result back down

@@ -25,8 +25,8 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.General
 			IsVolatile=false,
 			IsMacroType=true
 		)]
-		[Validate]
-		[UpdateDate]
+		[ValidateParameters]
+		[UpdateExcelDateParameters]
 		public static object ResearchBriefId(
 			[ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")]
 			string ticker, 

@@ -24,7 +24,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.General
 			IsVolatile=false,
 			IsMacroType=true
 		)]
-		[Validate]
+		[ValidateParameters]
 		public static object WatchlistCoverage(
 			[ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")]
 			string ticker

@@ -1,10 +1,7 @@
 using System;
 using ExcelDna.Documentation;
 using ExcelDna.Integration;
-using RalvoNor.Addin.Excel.Logging;
-using RalvoNor.Addin.Excel.ExcelUDFHelpers;
 using RalvoNor.Addin.Excel.Facts.UDFDefinitions;
-using RalvoNor.Addin.Excel.Facts.UDFDefinitions.ProCore;
 using Newtonsoft.Json;
 using PostSharp.Aspects;
 

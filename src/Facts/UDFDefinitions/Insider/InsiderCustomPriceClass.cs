@@ -2,10 +2,7 @@ using System;
 using Common.Logging;
 using ExcelDna.Documentation;
 using ExcelDna.Integration;
-using RalvoNor.Addin.Excel.CellFunctions;
-using RalvoNor.Addin.Excel.FactRunner;
 using Newtonsoft.Json;
-using RalvoNor.Addin.Excel.Facts.UDFDefinitions.Response;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
 {

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using ExcelDna.Documentation;
 using ExcelDna.Integration;
-using log4net;
 using Newtonsoft.Json;
 using PostSharp.Patterns.Diagnostics;
 

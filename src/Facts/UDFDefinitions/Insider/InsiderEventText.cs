@@ -4,7 +4,7 @@ using RalvoNor.Addin.Excel.Facts;
 using RalvoNor.Addin.Excel.Facts.ArrayResizer;
 using Newtonsoft.Json;
 using System.ComponentModel;
-using static RalvoNor.Addin.Excel.FactIdentities;
+using static RalvoNor.Addin.Excel.Facts.UDFDefinitions.FactIdentities;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
 {
@@ -28,7 +28,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
         public static object InsiderEventText(
             [ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")] string ticker, [ExcelArgument(Description = "Enter the number of the EVcode, enter multiple within quotes, i.e. \"104, 204\" - see help docs.")] string evcodes, [ExcelArgument(Description = "Enter the number of Days to look back for activity"), OptionalFactParameter, DayFactParameter] string days, [ExcelArgument(Description = "Enter the maximum number of events to be returned, will return the most recent event first"), OptionalFactParameter] string limit, [ExcelArgument(Description = "Enter \"D\" to order by Date (most recent first), \"P\" to order by Priority - default is Date"), OptionalFactParameter] string order)
         {
-            string functionUdf = FactUdfNameEnum.FactInsiderEventText;
+            FactUdfNameEnum functionUdf = FactUdfNameEnum.FactInsiderEventText;
 			// Same order as the FactInsiderEventText constructor parameters after requestId.
 			object[] processedArgs = new object[] { ticker, evcodes, days, limit, order };
 

@@ -3,7 +3,7 @@ using ExcelDna.Integration;
 using RalvoNor.Addin.Excel.Facts;
 using Newtonsoft.Json;
 using System.ComponentModel;
-using static RalvoNor.Addin.Excel.FactIdentities;
+using static RalvoNor.Addin.Excel.Facts.UDFDefinitions.FactIdentities;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
 {
@@ -27,7 +27,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
         public static object InsiderOverallPrice(
             [ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")] string ticker, [ExcelArgument(Description = "Enter \"P\" for Buy, \"S\" for Sell, \"M\" for Ex-Sell - you can also combine letters, i.e. \"PM\", \"SM\""), OptionalFactParameter] string types, [ExcelArgument(Description = "Enter \"I\" to include 10b5-1 transactions, \"E\" to exclude 10b5-1 transactions, \"O\" for only 10b5-1 transactions"), OptionalFactParameter] string tenb5, [ExcelArgument(Description = "Enter \"6M\" for 6-month, \"1Y\" for 1-year, \"2Y\", \"3Y\", \"5Y\", \"10Y\", \"2004\" for Since 2004"), OptionalFactParameter] string timeframe, [ExcelArgument(Description = "Enter \"I\" to include these transactions, \"E\" to exclude them - Non-Discretionary transactions include expiring options, margin- and divorce-related transactions"), OptionalFactParameter] string nonDiscretionary)
         {
-            string functionUdf = FactUdfNameEnum.FactInsiderOverallPrice;
+            FactUdfNameEnum functionUdf = FactUdfNameEnum.FactInsiderOverallPrice;
 			// Kept in the same order as the FactInsiderOverallPrice constructor parameters after
 			// requestId: ticker, types, tenb5, timeframe, nonDiscretionary.
 			object[] processedArgs = new object[] { ticker, types, tenb5, timeframe, nonDiscretionary };

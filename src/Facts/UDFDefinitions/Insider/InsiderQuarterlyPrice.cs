@@ -3,7 +3,7 @@ using ExcelDna.Integration;
 using RalvoNor.Addin.Excel.Facts;
 using Newtonsoft.Json;
 using System.ComponentModel;
-using static RalvoNor.Addin.Excel.FactIdentities;
+using static RalvoNor.Addin.Excel.Facts.UDFDefinitions.FactIdentities;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
 {
@@ -27,7 +27,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
         public static object InsiderQuarterlyPrice(
             [ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")] string ticker, [ExcelArgument(Description = "Enter \"P\" for Buy, \"S\" for Sell, \"M\" for Ex-Sell - you can also combine letters, i.e. \"PM\", \"SM\""), OptionalFactParameter] string types, [ExcelArgument(Description = "Enter \"I\" to include 10b5-1 transactions, \"E\" to exclude 10b5-1 transactions, \"O\" for only 10b5-1 transactions"), OptionalFactParameter] string tenb5, [ExcelArgument(Description = "Enter \"ALL\" for all insiders, \"CEO\", \"CFO\", \"OFF\" for Officers, \"DIR\" for Directors, \"OWN\" for 10% Owners, \"OTH\" for Other - this is based on the position types selected in the source Form 4 filing. To enter multiple add as \"CEO,CFO\""), OptionalFactParameter] string insiderTypes, [ExcelArgument(Description = "Enter \"I\" to include these transactions, \"E\" to exclude them - Non-Discretionary transactions include expiring options, margin- and divorce-related transactions"), OptionalFactParameter] string nonDiscretionary, [ExcelArgument(Description = "Enter Quarter of the desired period - must be input as \"QX'YY\""), OptionalFactParameter, QuarterFactParameter] string quarter)
         {
-            string functionUdf = FactUdfNameEnum.FactInsiderQuarterlyPrice;
+            FactUdfNameEnum functionUdf = FactUdfNameEnum.FactInsiderQuarterlyPrice;
 			// Same order as the FactInsiderQuarterlyPrice constructor parameters after requestId.
 			// Note that insiderTypes maps to Positions and types maps to TxnTypes.
 			object[] processedArgs = new object[] { ticker, types, tenb5, insiderTypes, nonDiscretionary, quarter };

@@ -25,8 +25,8 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
             IsVolatile = false,
             IsMacroType = true)]
 
-        [Validate]
-        [UpdateDate]
+        [ValidateParameters]
+        [UpdateExcelDateParameters]
         public static object InsiderRptcikCustomShares(
             [ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")] string ticker,
             [ExcelArgument(Description = "Enter \"P\" for Buy, \"S\" for Sell, \"M\" for Ex-Sell - you can also combine letters, i.e. \"PM\", \"SM\"")] string types,

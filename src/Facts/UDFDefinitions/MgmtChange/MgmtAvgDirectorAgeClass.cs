@@ -2,8 +2,8 @@ using ExcelDna.Integration;
 using System;
 using System.Text.RegularExpressions;
 using ExcelDna.Documentation;
-using RalvoNor.Addin.Excel.Common.Attributes;
 using Newtonsoft.Json;
+using PostSharp.Patterns.Diagnostics;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
 {
@@ -22,7 +22,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             HelpTopic = "https://help.example/download.php?id=1195",
             IsVolatile = false,
             IsMacroType = true)]
-        [RalvoNorMethodTracing]
+        [Log]
         public static object MgmtAvgDirectorAge([ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")] string ticker)
         {
             var caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;

@@ -1,7 +1,6 @@
 using ExcelDna.Documentation;
 using ExcelDna.Integration;
 using RalvoNor.Addin.Excel.Facts;
-using RalvoNor.Addin.Excel.UserInterface.Serialization.Serializers;
 using Newtonsoft.Json;
 using System;
 

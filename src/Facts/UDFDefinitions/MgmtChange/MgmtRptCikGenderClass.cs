@@ -22,7 +22,6 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
                 IsVolatile = false,
                 IsMacroType = true
             )]
-        [OptimizeFact(OptimizeOptions.Range)]
         public static object MgmtRptCikGender(
             [ExcelArgument(Description = "Enter the ID of the Insider or Fund - see Help Docs for more on where to find this value on Verity")]
                 string rptCik

@@ -22,7 +22,6 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
                 IsVolatile = false,
                 IsMacroType = true
             )]
-        [OptimizeFact(OptimizeOptions.Range)]
         public static object MgmtRptCikHireEffDate(
             [ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")]
                 string ticker,

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using RalvoNor.Shared.Common.Facts;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SecFilings
 {

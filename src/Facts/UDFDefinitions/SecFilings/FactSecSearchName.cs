@@ -1,5 +1,4 @@
 using RalvoNor.Addin.Excel.Facts;
-using RalvoNor.Addin.Excel.Facts.Request;
 using Newtonsoft.Json;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SecFilings

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using RalvoNor.Addin.Excel.Facts;
-using RalvoNor.Addin.Excel.Facts.Request;
 using Newtonsoft.Json;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SecFilings

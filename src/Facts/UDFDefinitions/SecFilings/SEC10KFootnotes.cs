@@ -6,10 +6,9 @@ using Newtonsoft.Json;
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SecFilings
 {
     /// <summary>
-    /// The number passed to the aspect differs for each function class in this group (620 to 623),
-    /// so a new function needs its own number rather than a copy of this one.
+    /// The function wizard and authentication check is made in the body, by
+    /// FactUdf.HandleFunctionWizardAndNoAuthentication, before any request is queued.
     /// </summary>
-    [Aspects.FunctionWizardAndNoAuthenticationRequired(620, AttributeReplace = true)]
     public static class Sec10KFootnotesClass
     {
         [ExcelDna.Documentation.ExcelFunctionDoc(

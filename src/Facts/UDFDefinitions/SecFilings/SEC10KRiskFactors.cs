@@ -6,10 +6,9 @@ using Newtonsoft.Json;
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SecFilings
 {
     /// <summary>
-    /// The aspect number 621 must stay distinct from the ones on the other SEC filing function
-    /// classes.
+    /// The function wizard and authentication check is made in the body, by
+    /// FactUdf.HandleFunctionWizardAndNoAuthentication, before any request is queued.
     /// </summary>
-    [Aspects.FunctionWizardAndNoAuthenticationRequired(621, AttributeReplace = true)]
     public static class Sec10KRiskFactorsClass
     {
         [ExcelDna.Documentation.ExcelFunctionDoc(

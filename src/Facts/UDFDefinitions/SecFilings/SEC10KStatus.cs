@@ -6,9 +6,9 @@ using Newtonsoft.Json;
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SecFilings
 {
     /// <summary>
-    /// The aspect number 622 is unique among the SEC filing function classes.
+    /// The function wizard and authentication check is made in the body, by
+    /// FactUdf.HandleFunctionWizardAndNoAuthentication, before any request is queued.
     /// </summary>
-    [Aspects.FunctionWizardAndNoAuthenticationRequired(622, AttributeReplace = true)]
     public static class Sec10KStatusClass
     {
         [ExcelDna.Documentation.ExcelFunctionDoc(

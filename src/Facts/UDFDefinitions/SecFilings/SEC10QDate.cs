@@ -6,9 +6,9 @@ using Newtonsoft.Json;
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SecFilings
 {
     /// <summary>
-    /// The aspect number 623 is distinct from those of the other SEC filing function classes.
+    /// The function wizard and authentication check is made in the body, by
+    /// FactUdf.HandleFunctionWizardAndNoAuthentication, before any request is queued.
     /// </summary>
-    [Aspects.FunctionWizardAndNoAuthenticationRequired(623, AttributeReplace = true)]
     public static class Sec10QDateClass
     {
         [ExcelDna.Documentation.ExcelFunctionDoc(

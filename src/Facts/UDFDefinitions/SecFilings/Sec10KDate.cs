@@ -5,7 +5,6 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SecFilings
     using System;
     using ExcelDna.Documentation;
     using ExcelDna.Integration;
-    using global::Facts.Definitions;
     using Newtonsoft.Json;
 #pragma warning restore 108
     /// <summary>

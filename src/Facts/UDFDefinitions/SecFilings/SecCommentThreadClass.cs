@@ -1,10 +1,6 @@
 using System;
-using Com.RalvoNor.Verity.Enumerations;
 using ExcelDna.Integration;
 using RalvoNor.Addin.Excel.Facts;
-using RalvoNor.Addin.Excel.Facts.UDF;
-using RalvoNor.Shared.Common.Facts;
-using RalvoNor.Shared.Common.Parameters;
 using Newtonsoft.Json;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SecFilings

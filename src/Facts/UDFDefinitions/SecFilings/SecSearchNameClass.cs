@@ -1,6 +1,5 @@
 using ExcelDna.Documentation;
 using ExcelDna.Integration;
-using RalvoNor.Addin.Excel.Facts.AspectOrientedProgramming;
 using System.Text.RegularExpressions;
 using PostSharp.Aspects;
 using PostSharp.Aspects.Internals;

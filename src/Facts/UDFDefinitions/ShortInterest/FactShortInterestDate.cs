@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using ExcelDna.Integration;
 using ExcelDna.Documentation;
-using RalvoNor.Addin.Excel.FactUdf;
+using RalvoNor.Addin.Excel.Facts;
 using Newtonsoft.Json;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.ShortInterest
@@ -15,9 +15,8 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.ShortInterest
 	{
 		[ExcelFunctionDoc(Name = "IS_ShortInterestDate",
 			Category = "Verity Earnings Transcript", Description = "The settlement date of the most recent Short Interest number.", Summary = "Full Summary Description", Returns = "Date", Remarks = "Usage Comments", HelpTopic = "https://docs.example/download.php?id=1195", IsVolatile = false, IsMacroType = true)]
-		[FactCall]
-		[FactStartupCheck]
-		[NETFactoryHelper]
+		[ValidateParameters]
+		[UpdateExcelDateParameters]
 		public static object ShortInterestDate([ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")]
 		string ticker, [OptionalFactParameter]
 		[ExcelArgument(Description = "Enter \"YYYY-MM-DD\" or reference a cell with a date - the formula will reference this date.")]
@@ -29,7 +28,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.ShortInterest
 			var caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
 			// A non-null result means the call must stop here and that value goes straight back to
 			// the cell.
-			var handlerFunctionWizardAndNoAuthenticationResult = FactUdf.FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
+			var handlerFunctionWizardAndNoAuthenticationResult = FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
 			if (handlerFunctionWizardAndNoAuthenticationResult != null)
 			{
 				return handlerFunctionWizardAndNoAuthenticationResult;
@@ -45,17 +44,17 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.ShortInterest
 			};
 
 			//Run Function
-			var result = FactUdf.FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactShortInterestDate, parameters);
+			var result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactShortInterestDate, parameters);
 			//Return Result
 			if (result is ExcelError ee)
 			{
 				// #N/A is returned without the caller, so it is not tied to this cell.
 				if (ee == ExcelError.ExcelErrorNA)
 				{
-					return FactUdf.FactUdf.ReturnHelper(result, null);
+					return FactUdf.ReturnHelper(result, null);
 				}
 			}
-			return FactUdf.FactUdf.ReturnHelper(result, caller);
+			return FactUdf.ReturnHelper(result, caller);
 		}
 	}
     public class FactShortInterestDate : FactRequest

@@ -6,7 +6,6 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.ShortInterest
     using System.ComponentModel;
     using ExcelDna.Documentation;
     using ExcelDna.Integration;
-    using global::Facts.Definitions;
     using Newtonsoft.Json;
 #pragma warning restore 108
     /// <summary>

@@ -20,6 +20,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
             Remarks = @"Usage Comments",
             HelpTopic = @"https://docs.vendor.example/download.php?id=1195",
             IsVolatile = false, IsMacroType = true)]
+        [ValidateParameters]
         public static object SuperFundAsOfQuarter([ExcelArgument(Description = @"Enter the ID of your SuperFund - see Help Docs for more on where to find this value")]
         String sfid)
         {

@@ -21,6 +21,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
             Remarks = @"Usage Comments",
             HelpTopic = @"https://docs.vendor.example/download.php?id=1195",
             IsVolatile = false, IsMacroType = true)]
+        [ValidateParameters]
         public static object SuperFundAvgBuyPrice([ExcelArgument(Description = @"Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. ""MFST""")]
         String ticker,
         [ExcelArgument(Description = @"Enter the ID of your SuperFund - see Help Docs for more on where to find this value")]

@@ -1,7 +1,6 @@
 using ExcelDna.Documentation;
 using ExcelDna.Integration;
 using System;
-using RalvoNor.Common.Entities.RalvoNor;
 using Microsoft.CSharp.RuntimeBinder;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
@@ -23,6 +22,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
             IsVolatile = false,
             IsMacroType = true
         )]
+        [ValidateParameters]
         public static object SuperFundName(
             [ExcelArgument(Description = "Enter the ID of your SuperFund - see Help Docs for more on where to find this value")] string sfid
         )

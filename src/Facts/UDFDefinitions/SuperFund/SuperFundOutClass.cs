@@ -1,7 +1,6 @@
 using ExcelDna.Documentation;
 using ExcelDna.Integration;
 using System;
-using RalvoNor.Common.Entities.RalvoNor;
 using Microsoft.CSharp.RuntimeBinder;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
@@ -22,6 +21,8 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
             IsVolatile = false,
             IsMacroType = true
         )]
+        [ValidateParameters]
+        [DefaultParameters]
         public static object SuperFundOut(
             [ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")] string ticker,
             [ExcelArgument(Description = "Enter the ID of your SuperFund - see Help Docs for more on where to find this value")] string sfid,

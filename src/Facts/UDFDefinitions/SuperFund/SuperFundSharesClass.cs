@@ -1,6 +1,5 @@
 using ExcelDna.Documentation;
 using ExcelDna.Integration;
-using RalvoNor.Addin.Excel.Aspect;
 using PostSharp.Aspects;
 using System;
 using System.ComponentModel;
@@ -21,7 +20,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
             Returns = "Double",
             Remarks = "Usage Comments",
             HelpTopic = "https://help.example/download.php?id=1195", IsVolatile = false, IsMacroType = true)]
-        [AddInMethodArguments]
+        [DefaultParameters]
         public static Object SuperFundShares(
               [ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")]
               string ticker

@@ -2,15 +2,16 @@ using ExcelDna.Documentation;
 using ExcelDna.Integration;
 
 using Newtonsoft.Json;
+using PostSharp.Patterns.Diagnostics;
 
-using static RalvoNor.Addin.Excel.FactIdentities;
+using static RalvoNor.Addin.Excel.Facts.UDFDefinitions.FactIdentities;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions._13FScreen
 {
     using static FactUdf;
 
     //Class
-    [ExcelFunctionAspect(ExcelFunctionAspect.FunctionLogEnum.AnnotateParametersAsReceivedAndDoneWhenOutputWithReturnValue)]
+    [Log]
     public static class _13FScreenOutClass
     {
 

@@ -164,7 +164,7 @@ namespace RalvoNor.Addin.Excel.UI.Authentication.ViewModel
 
                 var response = await _application.CurrentApiRequestHandler.LogIn(email, password, _application, _apiProcess);
 
-                // A token is accepted only with status In_Use and no error; anything else or a
+                // A token is accepted only with status Ok and no error; anything else or a
                 // user cancellation shows a message.
                 if (_apiProcess.IsCancellationRequested || ResponseIsNotValid(response.WrappedData))
                 {
@@ -200,7 +200,7 @@ namespace RalvoNor.Addin.Excel.UI.Authentication.ViewModel
                 return true;
             }
 
-            if (response.Status != AuthenticationResponse.StatusTypes.In_Use)
+            if (response.Status != AuthenticationResponseStatusEnum.Ok)
             {
                 return true;
             }

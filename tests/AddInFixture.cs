@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using ExcelStandIn;
+using Microsoft.Office.Interop.Excel;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace RalvoNor.Addin.Excel.Tests
+{
+    /// <summary>
+    /// The add-in as a user runs it: installed, signed in at the web API stand-in, then started in
+    /// the Excel stand-in, once for all tests.
+    /// </summary>
+    public sealed class AddInFixture : IDisposable
+    {
+        public const string User = "analyst@example.com";
+        public const string Password = "s3cret";
+
+        public AddInFixture()
+        {
+            var bin = AppDomain.CurrentDomain.BaseDirectory;
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            RootUrl = $"http://127.0.0.1:{port}";
+            Server = new FactServer.Server(port, Path.Combine(bin, "data.json"));
+            Server.Start();
+
+            Folder = Path.Combine(Path.GetTempPath(), "ralvonor-tests-" + Guid.NewGuid().ToString("N"));
+            var addIn = Path.Combine(bin, "RalvoNor.Addin.Excel.dll");
+            Program.Install(Folder, addIn, RootUrl);
+            Program.SignIn(User, Password);
+            Host = new ExcelHost();
+            Host.LoadAddIn(addIn);
+        }
+
+        public string RootUrl { get; }
+        public FactServer.Server Server { get; }
+        public string Folder { get; }
+        public ExcelHost Host { get; }
+        internal static RalvoNorApplication Application => AddIn.GetRalvoNorApplication();
+
+        /// <summary>Opens a workbook file written from the given lines (tab between address and content).</summary>
+        public Workbook Open(string name, params string[] cells)
+        {
+            var path = Path.Combine(Folder, name);
+            File.WriteAllLines(path, cells);
+            return Host.Application.Workbooks.Open(path);
+        }
+
+        /// <summary>Calculates every open workbook and works the main thread until the results are in.</summary>
+        public void Calculate()
+        {
+            Host.CalculateAll();
+            Wait();
+        }
+
+        public void Wait() => Host.WaitUntilIdle(TimeSpan.FromSeconds(60), TimeSpan.FromMilliseconds(700));
+
+        public void Dispose()
+        {
+            Host.UnloadAddIns();
+            Server.Stop();
+        }
+    }
+
+    [CollectionDefinition("AddIn")]
+    public class AddInCollection : ICollectionFixture<AddInFixture>
+    {
+    }
+}
