@@ -78,8 +78,8 @@ namespace RalvoNor.Addin.Excel.Facts
                     param.ParameterType == typeof(object) &&
                     value != ExcelMissing.Value && value != ExcelEmpty.Value)
                 {
-                    // A string that cannot be parsed throws here, before validation runs, instead
-                    // of yielding an InvalidDate error.
+                    // A string that cannot be parsed is left as it is, for validation to report it as
+                    // an invalid date.
                     arguments.SetArgument(i, GetDateTimeFromObject(value));
                 }
             }
@@ -87,7 +87,7 @@ namespace RalvoNor.Addin.Excel.Facts
             args.Proceed();
         }
         //Converts a double or string into DateTime
-        private static DateTime GetDateTimeFromObject(object date)
+        private static object GetDateTimeFromObject(object date)
         {
             if (date is double)
             {
@@ -97,7 +97,8 @@ namespace RalvoNor.Addin.Excel.Facts
             }
             // Text dates are parsed with the user's culture, so "03/04/2024" is March 4 or 3 April
             // depending on that culture.
-            return DateTime.Parse(date.ToString(),AddIn.GetRalvoNorApplication().GetCurrentUserCultureInfo());
+            return DateTime.TryParse(date.ToString(), AddIn.GetRalvoNorApplication().GetCurrentUserCultureInfo(),
+                System.Globalization.DateTimeStyles.None, out var parsed) ? parsed : date;
         }
 
         /// <summary>

@@ -165,6 +165,14 @@ namespace RalvoNor.Addin.Excel.Facts
                             {
                                 parameterErrors[parameter.Name] = FactParameterErrorsEnum.DefaultDate;
                             }
+                        }else if (value is DateTime)
+                        {
+                            // The date aspect runs first and has already turned the date into a
+                            // DateTime.
+                            if ((DateTime)value == DateTime.FromOADate(0))
+                            {
+                                parameterErrors[parameter.Name] = FactParameterErrorsEnum.DefaultDate;
+                            }
                         }else if (value is string)
                         {
                             // Parsing uses the user's culture so it agrees with the conversion

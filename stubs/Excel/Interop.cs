@@ -54,6 +54,7 @@ namespace Microsoft.Office.Interop.Excel
     public class Application
     {
         private XlCalculation _calculation = XlCalculation.xlCalculationAutomatic;
+        private System.Windows.Forms.Form _window;
 
         public Application()
         {
@@ -62,7 +63,8 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         public string Version => "16.0";
-        public int Hwnd => 0;
+        /// <summary>Excel's main window: a hidden Windows Forms window, so dialogs can take it as their owner.</summary>
+        public int Hwnd => (_window ?? (_window = new System.Windows.Forms.Form { ShowInTaskbar = false })).Handle.ToInt32();
         public Workbooks Workbooks { get; }
         public RangeIndexer Range { get; }
         public Workbook ActiveWorkbook { get; internal set; }

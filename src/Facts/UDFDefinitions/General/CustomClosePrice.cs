@@ -15,6 +15,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.General
 	public static class CustomClosePriceClass
 	{
 		[ExcelFunctionDoc(Name = "IS_CustomClosePrice", Category = "Verity General", Description = "The stock price close on any respective date. Our quote history goes back to January 1, 2004 for most companies (where applicable).", Summary = "Full Summary Description", Returns = "Double", Remarks = "Usage Comments", HelpTopic = "https://help.example/download.php?id=1195", IsVolatile = false, IsMacroType = true)]
+		[ValidateParameters]
 		[UpdateExcelDateParameters]
 		public static object CustomClosePrice([ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")] string ticker,
 			[ExcelArgument(Description = "Enter \"YYYY-MM-DD\" or reference a cell with a date - the formula will reference this date.")] [OptionalFactParameter] [DateFactParameter] object date)

@@ -25,6 +25,8 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
             HelpTopic = "https://help.example/download.php?id=1195",
             IsVolatile = false,
             IsMacroType = true)]
+        [ValidateParameters]
+        [UpdateExcelDateParameters]
         public static object InsiderCustomValue(
             [ExcelArgument(Description =
                 "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")]

@@ -27,6 +27,8 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
             IsVolatile = false,
             IsMacroType = true
         )]
+        [ValidateParameters]
+        [UpdateExcelDateParameters]
         public static object InsiderRptcikCustomPrice(
             [ExcelArgument(Description =
                 "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")]

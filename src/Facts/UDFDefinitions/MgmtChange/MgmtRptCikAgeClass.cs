@@ -15,6 +15,8 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
     public static class MgmtRptCikAgeClass
     {
 		[ExcelFunctionDoc(Name = "IS_MgmtRptCikAge", Category = "Verity Mgmt Change", Description = "The Age of the Insider based on the Date.  If no date is entered, then uses today as the date to calculate the age.", Summary = "Full Summary Description", Returns = "Double", Remarks = "Usage Comments", HelpTopic = "https://help.example/download.php?id=1195", IsVolatile = false, IsMacroType = true)]
+		[ValidateParameters]
+		[UpdateExcelDateParameters]
 		public static object MgmtRptCikAge([ExcelArgument(Description = "Enter the ID of the Insider or Fund - see Help Docs for more on where to find this value on Verity")] string rptCik, [ExcelArgument(Description = "Enter \"YYYY-MM-DD\" or reference a cell with a date - the formula will reference this date.")][OptionalFactParameter][DateFactParameter] object date)
 		{
 

@@ -24,6 +24,8 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.ShortInterest
             HelpTopic = "https://www.vendor.example/download.php?id=1195",
             IsVolatile = false,
             IsMacroType = true)]
+        [ValidateParameters]
+        [UpdateExcelDateParameters]
         public static object ShortInterest(
             [ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")] string ticker,
             [ExcelArgument(Description = "Enter \"YYYY-MM-DD\" or reference a cell with a date - the formula will reference this date.")]
