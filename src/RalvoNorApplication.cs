@@ -309,7 +309,7 @@ namespace RalvoNor.Addin.Excel
                                 {
                                     using (var client = new WebClient())
                                     {
-                                        client.DownloadFile(downloadUri, di.FullName + fileName);
+                                        client.DownloadFile(downloadUri, Path.Combine(di.FullName, fileName));
                                     }
                                 }
                                 catch (Exception e)
@@ -492,8 +492,9 @@ namespace RalvoNor.Addin.Excel
 
                 if (!application.ProcessingFunctions.SentAtLeastOneFunction[workbook.Name])
                 {
-                    //Clearup Delegate
+                    //Clearup Delegate; with no function sent, the refresh is already over
                     application.ProcessingFunctions.FunctionsProcessed -= eventListener;
+                    application.RefreshingReports.RemoveRefreshingReport(workbookName);
                 }
             });
         }
@@ -574,7 +575,7 @@ namespace RalvoNor.Addin.Excel
                 var workbook = app.Workbooks.Open(copyPath);
                 foreach (Worksheet worksheet in workbook.Worksheets)
                 {
-                    var udfIdentities = Enum.GetNames(typeof(FactIdentities.FactUdfNameEnum)).Select(n => n.Replace("Fact", "IS_")).ToList();
+                    var udfIdentities = Enum.GetNames(typeof(FactIdentities.FactUdfNameEnum)).Select(n => Regex.Replace(n, "^Fact_?", "IS_")).ToList();
                     foreach (var udf in udfIdentities)
                     {
                         var foundCell = worksheet.UsedRange.Find(udf, Type.Missing, Microsoft.Office.Interop.Excel.XlFindLookIn.xlFormulas);

@@ -10,16 +10,16 @@ using System.Threading.Tasks;
 namespace RalvoNor.Addin.Excel.ApiClient
 {
 	/// <summary>
-	/// Canned response for the version check request; the target URL is the version check path
-	/// followed by a fixed identifier, and it is served up to 100 times.
+	/// Canned response for the version check request; the target URL is the version check path,
+	/// and it is served up to 100 times.
 	/// </summary>
 	public class InjectUpdateCheckResponse : TestCase
 	{
 		public InjectUpdateCheckResponse()
 		{
-			FakeTargetUrl = $"{ApiRequestSettings.VersionCheckUrl}{"7395468C-7D63-410C-8ADA-897310B63EBC"}";
+			FakeTargetUrl = ApiRequestSettings.VersionCheckUrl;
 			FakeResponseStatusCode = HttpStatusCode.OK;
-			FakeResponseContent = "{\"version_checks\":[{\"latest_version\":{\"id\":\"fad95f43-4c39-42a7-8c7a-3c9ddb3c6912\",\"version_number\":\"0.0.1\",\"install_32_uri\":\"https://server/update/v0.0.1/Addin_fad95f43-4c39-42a7-8c7a-3c9ddb3c6912_packed.xll\",\"install_64_uri\":\"https://server/update/v0.0.1/Addin64_fad95f43-4c39-42a7-8c7a-3c9ddb3c6912_packed.xll\",\"release_date\":\"2015-12-31T01:01:01.111+00:00\",\"pre_release\":false,\"changelog_uri\":\"https://server/changelog/fad95f43-4c39-42a7-8c7a-3c9ddb3c6912\"},\"requesting_version\":{\"id\":\"fea58f8c-76bb-497d-9a29-b58a61f5e1d4\",\"version_number\":\"0.0.2\",\"install_32_uri\":\"https://server/update/v0.0.2/Addin_fea58f8c-76bb-497d-9a29-b58a61f5e1d4_packed.xll\",\"install_64_uri\":\"https://server/update/v0.0.2/Addin64_fea58f8c-76bb-497d-9a29-b58a61f5e1d4_packed.xll\",\"release_date\":\"2015-11-26T00:00:00+00:00\",\"pre_release\":false,\"changelog_uri\":\"https://server/changelog/fea58f8c-76bb-497d-9a29-b58a61f5e1d4\"},\"update_available\":true}]}";
+			FakeResponseContent = "{\"latest_version\":{\"id\":\"fad95f43-4c39-42a7-8c7a-3c9ddb3c6912\",\"version_number\":\"0.0.1\",\"install_32_uri\":\"https://server/update/v0.0.1/Addin_fad95f43-4c39-42a7-8c7a-3c9ddb3c6912_packed.xll\",\"install_64_uri\":\"https://server/update/v0.0.1/Addin64_fad95f43-4c39-42a7-8c7a-3c9ddb3c6912_packed.xll\",\"release_date\":\"2015-12-31T01:01:01.111+00:00\",\"pre_release\":false,\"changelog_uri\":\"https://server/changelog/fad95f43-4c39-42a7-8c7a-3c9ddb3c6912\"},\"requesting_version\":{\"id\":\"fea58f8c-76bb-497d-9a29-b58a61f5e1d4\",\"version_number\":\"0.0.2\",\"install_32_uri\":\"https://server/update/v0.0.2/Addin_fea58f8c-76bb-497d-9a29-b58a61f5e1d4_packed.xll\",\"install_64_uri\":\"https://server/update/v0.0.2/Addin64_fea58f8c-76bb-497d-9a29-b58a61f5e1d4_packed.xll\",\"release_date\":\"2015-11-26T00:00:00+00:00\",\"pre_release\":false,\"changelog_uri\":\"https://server/changelog/fea58f8c-76bb-497d-9a29-b58a61f5e1d4\"},\"update_available\":true}";
 			NumberOfTimesToRun = 100;
 		}
 	}

@@ -299,6 +299,8 @@ namespace ExcelStandIn
             var lastActivity = DateTime.UtcNow;
             while (DateTime.UtcNow < end)
             {
+                // Excel's main thread pumps window messages, so dialogs of other threads show.
+                System.Windows.Forms.Application.DoEvents();
                 if (RunPending() || HasPendingTopics)
                 {
                     lastActivity = DateTime.UtcNow;

@@ -19,7 +19,7 @@ namespace ExcelStandIn
   signin=<email>:<password>         sign in as the add-in's login dialog does (stores the session)
   addin=<path>                      the add-in to load (default: RalvoNor.Addin.Excel.dll beside this program)
   answer=<Yes|No|OK|Cancel>         answer for the next message box
-  open=<file>  calc  wait[=<seconds>]  press=<button id>  ribbon  print  save  saveas=<file>  close";
+  open=<file>  calc  wait[=<seconds>, default 3]  press=<button id>  ribbon  print  save  saveas=<file>  close";
 
         internal const string RegistryRoot = @"SOFTWARE\RalvoNor";
         internal const string SettingsFile = "RalvoNorConfigFileName";
@@ -76,7 +76,8 @@ namespace ExcelStandIn
                         Host().WaitUntilIdle(TimeSpan.FromSeconds(60), TimeSpan.FromSeconds(1));
                         break;
                     case "wait":
-                        Host().WaitUntilIdle(TimeSpan.FromSeconds(value == null ? 60 : double.Parse(value)), TimeSpan.FromSeconds(1));
+                        var seconds = TimeSpan.FromSeconds(value == null ? 3 : double.Parse(value));
+                        Host().WaitUntilIdle(seconds, seconds);
                         break;
                     case "press":
                         MessageBoxes.Watch();
