@@ -16,6 +16,7 @@ namespace RalvoNor.Addin.Excel.Tests
     /// </summary>
     public sealed class AddInFixture : IDisposable
     {
+        private int _books;
         public const string User = "analyst@example.com";
         public const string Password = "s3cret";
 
@@ -34,6 +35,7 @@ namespace RalvoNor.Addin.Excel.Tests
             var addIn = Path.Combine(bin, "RalvoNor.Addin.Excel.dll");
             Program.Install(Folder, addIn, RootUrl);
             Program.SignIn(User, Password);
+            MessageBoxes.Watch();
             Host = new ExcelHost();
             Host.LoadAddIn(addIn);
         }
@@ -52,11 +54,20 @@ namespace RalvoNor.Addin.Excel.Tests
             return Host.Application.Workbooks.Open(path);
         }
 
-        /// <summary>Calculates every open workbook and works the main thread until the results are in.</summary>
-        public void Calculate()
+        /// <summary>A new workbook with the given cells, calculated, its results in.</summary>
+        public Worksheet Sheet(params string[] cells)
         {
-            Host.CalculateAll();
+            var sheet = (Worksheet)Open("book" + ++_books + ".txt", cells).Worksheets[1];
+            sheet.Calculate();
             Wait();
+            return sheet;
+        }
+
+        /// <summary>Signs in at the web API as the sign-in window does, and stores the session.</summary>
+        internal static void SignIn(string user = User, string password = Password)
+        {
+            var response = Application.CurrentApiRequestHandler.LogIn(user, password, Application, new ApiClient.ApiProcess(Application, (string)null)).Result;
+            Application.UserAuthentication.AuthenticateUser(user, response.WrappedData.Token);
         }
 
         public void Wait() => Host.WaitUntilIdle(TimeSpan.FromSeconds(60), TimeSpan.FromMilliseconds(700));
