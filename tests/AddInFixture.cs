@@ -72,6 +72,17 @@ namespace RalvoNor.Addin.Excel.Tests
 
         public void Wait() => Host.WaitUntilIdle(TimeSpan.FromSeconds(60), TimeSpan.FromMilliseconds(700));
 
+        /// <summary>Works the main thread until the condition holds (or 20 seconds pass).</summary>
+        public bool WaitFor(Func<bool> condition)
+        {
+            var end = DateTime.UtcNow.AddSeconds(20);
+            while (!condition() && DateTime.UtcNow < end)
+            {
+                Host.WaitUntilIdle(TimeSpan.FromMilliseconds(50), TimeSpan.FromMilliseconds(50));
+            }
+            return condition();
+        }
+
         public void Dispose()
         {
             Host.UnloadAddIns();

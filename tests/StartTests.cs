@@ -1,3 +1,5 @@
+using System.IO;
+using RalvoNor.Addin.Excel.ApiClient;
 using Xunit;
 
 namespace RalvoNor.Addin.Excel.Tests
@@ -29,6 +31,35 @@ namespace RalvoNor.Addin.Excel.Tests
             book.Close();
             Assert.False(application.ActiveBooks.IsBookActivated("start.txt"));
             Assert.Null(application.FactCache.GetItemForBook("start.txt", "key"));
+        }
+
+        [Fact]
+        public void SaveAsMovesTheWorkbooksStateToItsNewName()
+        {
+            var application = AddInFixture.Application;
+            var book = _fixture.Open("before.txt", "A1	1");
+            application.FactCache.AddWorkbookToCache("before.txt");
+            application.FactCache.AddItemForBook("before.txt", "key", 1.0);
+            var process = new ApiProcess(application, "before.txt");
+
+            book.SaveAs(Path.Combine(_fixture.Folder, "after.txt"));
+
+            Assert.False(application.ActiveBooks.IsBookActivated("before.txt"));
+            Assert.True(application.ActiveBooks.IsBookActivated("after.txt"));
+            Assert.Equal(1.0, application.FactCache.GetItemForBook("after.txt", "key"));
+            Assert.Equal("after.txt", process.WorkbookName);
+            process.RemoveProcess(application);
+            book.Close();
+        }
+
+        [Fact]
+        public void TheLogKeepsTheConfiguredLevelAndAbove()
+        {
+            new ApiRequestError("information only");
+            new ApiRequestTypeWrapper<object>(null, new ApiErrorResponse { Message = "an error to log" }, ApiErrorTypeEnum.Failed);
+            var log = File.ReadAllText(AddInFixture.Application.RalvoNorLogFilePath);
+            Assert.Contains("an error to log", log);
+            Assert.DoesNotContain("information only", log);
         }
     }
 }
