@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using ExcelStandIn;
 using Microsoft.Office.Interop.Excel;
 using Xunit;
@@ -23,10 +21,7 @@ namespace RalvoNor.Addin.Excel.Tests
         public AddInFixture()
         {
             var bin = AppDomain.CurrentDomain.BaseDirectory;
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            var port = TestEndpoint.FreePort();
             RootUrl = $"http://127.0.0.1:{port}";
             Server = new FactServer.Server(port, Path.Combine(bin, "data.json"));
             Server.Start();

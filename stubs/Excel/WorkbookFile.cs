@@ -137,23 +137,22 @@ namespace ExcelStandIn
                     {
                         content = cell.Formula ?? (cell.Value is string s ? "'" + s : Range.Format(cell.Value) ?? string.Empty);
                     }
-                    var line = address + "\t" + Escape(content);
-                    var fields = line.Length;
+                    var fields = string.Empty;
                     if (cell.Formula != null && cell.Value != null)
                     {
-                        line += "\tvalue=" + Escape(EncodeValue(cell.Value));
+                        fields += "\tvalue=" + Escape(EncodeValue(cell.Value));
                     }
                     if (cell.NumberFormat != "General" && cell.NumberFormat != null)
                     {
-                        line += "\tformat=" + Escape(cell.NumberFormat);
+                        fields += "\tformat=" + Escape(cell.NumberFormat);
                     }
                     if (cell.Hyperlink != null)
                     {
-                        line += "\tlink=" + Escape(cell.Hyperlink);
+                        fields += "\tlink=" + Escape(cell.Hyperlink);
                     }
-                    if (content.Length > 0 || line.Length > fields)
+                    if (content.Length > 0 || fields.Length > 0)
                     {
-                        lines.Add(line);
+                        lines.Add(address + "\t" + Escape(content) + fields);
                     }
                 }
             }

@@ -17,6 +17,9 @@ namespace PostSharp.Aspects
 {
     public abstract class Aspect : MulticastAttribute
     {
+        public virtual void CompileTimeInitialize(MethodBase method, AspectInfo aspectInfo)
+        {
+        }
     }
 
     public sealed class AspectInfo
@@ -34,10 +37,6 @@ namespace PostSharp.Aspects
 
     public abstract class OnMethodBoundaryAspect : Aspect
     {
-        public virtual void CompileTimeInitialize(MethodBase method, AspectInfo aspectInfo)
-        {
-        }
-
         public virtual void OnEntry(MethodExecutionArgs args)
         {
         }
@@ -49,10 +48,6 @@ namespace PostSharp.Aspects
 
     public abstract class MethodInterceptionAspect : Aspect
     {
-        public virtual void CompileTimeInitialize(MethodBase method, AspectInfo aspectInfo)
-        {
-        }
-
         public virtual void OnInvoke(MethodInterceptionArgs args)
         {
             args.Proceed();

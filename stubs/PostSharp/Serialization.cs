@@ -58,11 +58,7 @@ namespace PostSharp.Aspects.Serialization
             return Aspects.GetOrAdd(method, m =>
             {
                 var aspects = m.GetCustomAttributes(typeof(Aspect), false).Cast<Aspect>().ToList();
-                foreach (var aspect in aspects)
-                {
-                    (aspect as OnMethodBoundaryAspect)?.CompileTimeInitialize(m, new AspectInfo());
-                    (aspect as MethodInterceptionAspect)?.CompileTimeInitialize(m, new AspectInfo());
-                }
+                aspects.ForEach(aspect => aspect.CompileTimeInitialize(m, new AspectInfo()));
                 return AspectRoleOrder.Sort(aspects);
             });
         }
