@@ -33,7 +33,11 @@ namespace RalvoNor.Addin.Excel.Tests
             MessageBoxes.Watch();
             Host = new ExcelHost();
             Host.LoadAddIn(addIn);
+            Restored = (Application.UserAuthentication.UserIsAuthenticated, Application.UserAuthentication.UserEmail);
         }
+
+        /// <summary>What the start restored of the stored session: signed in or not, and the e-mail.</summary>
+        public (bool SignedIn, string Email) Restored { get; }
 
         public string RootUrl { get; }
         public FactServer.Server Server { get; }

@@ -77,6 +77,22 @@ namespace RalvoNor.Addin.Excel.Tests
         }
 
         [Fact]
+        public void AnEnteredArrayIsResizedAgainWhenItsAnswerChangesSize()
+        {
+            var sheet = _fixture.Sheet("E1\t'7001", "A1\t=IS_13FScreenList(E1,\"Q3'24\")");
+            Assert.Equal("MSFT", sheet.GetRange("A3").Value);
+
+            sheet.GetRange("E1").Formula = "'7002";
+            sheet.Calculate();
+            _fixture.Wait();
+            Assert.Equal("BRK.B", sheet.GetRange("A1").Value);
+            Assert.Equal("JPM", sheet.GetRange("A2").Value);
+            Assert.True(sheet.GetRange("A2").HasArray);
+            Assert.Null(sheet.GetRange("A3").Value);
+            Assert.False(sheet.GetRange("A3").HasArray);
+        }
+
+        [Fact]
         public void ManagementChange()
         {
             Assert.Equal("Jordan Avery", Cell("=IS_MgmtCeoCfoName(\"AAPL\",\"CEO\",\"C\")").Value);

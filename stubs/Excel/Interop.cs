@@ -456,9 +456,22 @@ namespace Microsoft.Office.Interop.Excel
             }
         }
 
+        /// <summary>A cell's formula (or value) as text; the cells' formulas for more than one cell.</summary>
         public object Formula
         {
-            get => First?.Formula ?? Format(First?.Value);
+            get
+            {
+                if (Row == LastRow && Column == LastColumn)
+                {
+                    return FormulaText(First);
+                }
+                var formulas = new object[LastRow - Row + 1, LastColumn - Column + 1];
+                foreach (var (r, c) in Positions())
+                {
+                    formulas[r - Row, c - Column] = FormulaText(Worksheet.GetCell(r, c));
+                }
+                return formulas;
+            }
             set
             {
                 var text = value?.ToString() ?? string.Empty;
@@ -474,32 +487,38 @@ namespace Microsoft.Office.Interop.Excel
 
         public object FormulaArray
         {
-            get => HasArray ? First.Formula : Formula;
+            get => HasArray ? First.Formula : FormulaText(First);
             set
             {
+                EnterArray(value);
+                Changed();
+            }
+        }
+
+        /// <summary>Enters (or, for null, removes) an array formula over the range, without calculating it.</summary>
+        internal void EnterArray(object value)
+        {
+            foreach (var (r, c) in Positions())
+            {
+                var area = Worksheet.GetCell(r, c)?.ArrayRange;
+                foreach (var (ar, ac) in area?.Positions() ?? Enumerable.Empty<(int, int)>())
+                {
+                    var member = Worksheet.GetCell(ar, ac);
+                    member.ArrayRange = null;
+                    member.Formula = null;
+                    member.Value = null;
+                }
+            }
+            if (value != null)
+            {
+                var area = new Range(Worksheet, Row, Column, LastRow, LastColumn);
                 foreach (var (r, c) in Positions())
                 {
-                    var area = Worksheet.GetCell(r, c)?.ArrayRange;
-                    foreach (var (ar, ac) in area?.Positions() ?? Enumerable.Empty<(int, int)>())
-                    {
-                        var member = Worksheet.GetCell(ar, ac);
-                        member.ArrayRange = null;
-                        member.Formula = null;
-                        member.Value = null;
-                    }
+                    var cell = Worksheet.GetCell(r, c, true);
+                    cell.Formula = value.ToString();
+                    cell.Value = null;
+                    cell.ArrayRange = area;
                 }
-                if (value != null)
-                {
-                    var area = new Range(Worksheet, Row, Column, LastRow, LastColumn);
-                    foreach (var (r, c) in Positions())
-                    {
-                        var cell = Worksheet.GetCell(r, c, true);
-                        cell.Formula = value.ToString();
-                        cell.Value = null;
-                        cell.ArrayRange = area;
-                    }
-                }
-                Changed();
             }
         }
 
@@ -561,6 +580,8 @@ namespace Microsoft.Office.Interop.Excel
                 : double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var number) ? number
                 : (object)text.TrimStart('\'');
         }
+
+        private static string FormulaText(Cell cell) => cell?.Formula ?? Format(cell?.Value);
 
         internal static string Format(object value) => value is double d ? d.ToString(CultureInfo.InvariantCulture) : value?.ToString();
 

@@ -75,7 +75,7 @@ namespace ExcelStandIn
                 var content = Unescape(fields.Length > 1 ? fields[1] : string.Empty);
                 if (content.StartsWith("{=") && content.EndsWith("}"))
                 {
-                    range.FormulaArray = content.Substring(1, content.Length - 2);
+                    range.EnterArray(content.Substring(1, content.Length - 2));
                 }
                 else if (content.Length > 0)
                 {

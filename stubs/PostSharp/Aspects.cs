@@ -1,5 +1,5 @@
 // Stand-in for PostSharp (a build-time weaver that cannot be had here): the aspect types the
-// add-in names. What the weaver would weave in is done at run time by Advices/AspectRunner.cs.
+// add-in names. What the weaver would weave in is done at run time by AspectRunner in Advices.cs.
 using System;
 using System.Reflection;
 using PostSharp.Extensibility;

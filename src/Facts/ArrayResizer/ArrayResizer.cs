@@ -39,7 +39,7 @@ namespace RalvoNor.Addin.Excel.Facts.ArrayResizer
             using (new ExcelCalculationManualHelper())
             {
                 var callerRange = AddIn.ExcelApplication.Range[XlCall.Excel(XlCall.xlfReftext, caller, true)];
-                var formula = callerRange.Formula;
+                var formula = callerRange.HasArray ? callerRange.FormulaArray : callerRange.Formula;
                 if (callerRange.HasArray)
                 {
                     callerRange.FormulaArray = null;
