@@ -55,7 +55,7 @@ namespace RalvoNor.Addin.Excel
             var logLevel = Enum.TryParse(_application.CurrentApplicationConfig.LogLevel, true, out SourceLevels configuredLevel)
                 ? configuredLevel
                 : _application.DefaultLogLevel;
-            Trace.Listeners.Add(new TextWriterTraceListener(_application.RalvoNorLogFilePath) { Filter = new EventTypeFilter(logLevel) });
+            Trace.Listeners.Add(new LogFileListener(_application.RalvoNorLogFilePath) { Filter = new EventTypeFilter(logLevel) });
             Trace.AutoFlush = true;
 
             RestoreSession();
@@ -164,6 +164,35 @@ namespace RalvoNor.Addin.Excel
                     _application.ProcessingFunctions.OnFunctionsProcessed(new CustomEventArgs(workbookName));
                 }
             }
+        }
+
+        /// <summary>
+        /// Appends each message to the log file and closes it again, so Email Log can read the file
+        /// while the add-in runs.
+        /// </summary>
+        private sealed class LogFileListener : TraceListener
+        {
+            private readonly string _path;
+
+            internal LogFileListener(string path)
+            {
+                _path = path;
+            }
+
+            public override void Write(string message)
+            {
+                try
+                {
+                    File.AppendAllText(_path, message);
+                }
+                catch (IOException)
+                {
+                    // The file is being read without write sharing (Email Log zips it): as the
+                    // writer it replaces did, a log line never fails the call that logs it.
+                }
+            }
+
+            public override void WriteLine(string message) => Write(message + Environment.NewLine);
         }
     }
 }

@@ -200,7 +200,8 @@ namespace RalvoNor.Addin.Excel
             var currentApplication = AddIn.GetRalvoNorApplication();
             try
             {
-                currentApplication.UserAuthentication.GetLogInDialogOpen = true;
+                // Renews the sign-in token unless a caller already opened the dialog (and renewed it).
+                currentApplication.UserAuthentication.SetTrueIfFalseLogInDialogOpen();
 
                 if (currentApplication.UserAuthentication.UserIsAuthenticated)
                 {

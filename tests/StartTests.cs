@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using RalvoNor.Addin.Excel.ApiClient;
 using Xunit;
@@ -18,8 +19,7 @@ namespace RalvoNor.Addin.Excel.Tests
         public void StartRestoresTheSessionAndTracksWorkbooks()
         {
             var application = AddInFixture.Application;
-            Assert.True(application.UserAuthentication.UserIsAuthenticated);
-            Assert.Equal(AddInFixture.User, application.UserAuthentication.UserEmail);
+            Assert.Equal((true, AddInFixture.User), _fixture.Restored);
             Assert.Equal(_fixture.RootUrl + "/", application.CurrentApplicationConfig.FullTrunkUrl);
 
             var book = _fixture.Open("start.txt", "A1\t=IS_Sector(\"AAPL\")");
@@ -57,9 +57,15 @@ namespace RalvoNor.Addin.Excel.Tests
         {
             new ApiRequestError("information only");
             new ApiRequestTypeWrapper<object>(null, new ApiErrorResponse { Message = "an error to log" }, ApiErrorTypeEnum.Failed);
-            var log = File.ReadAllText(AddInFixture.Application.RalvoNorLogFilePath);
+            var path = AddInFixture.Application.RalvoNorLogFilePath;
+            var log = File.ReadAllText(path);
             Assert.Contains("an error to log", log);
             Assert.DoesNotContain("information only", log);
+
+            // Between writes the file is not held open, so Email Log can read it.
+            var openFiles = Process.Start(new ProcessStartInfo("ls", "-l /proc/" + Process.GetCurrentProcess().Id + "/fd")
+                { RedirectStandardOutput = true, UseShellExecute = false }).StandardOutput.ReadToEnd();
+            Assert.DoesNotContain(Path.GetFullPath(path), openFiles);
         }
     }
 }
