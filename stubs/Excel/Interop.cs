@@ -427,23 +427,22 @@ namespace Microsoft.Office.Interop.Excel
 
         private Cell First => Worksheet.GetCell(Row, Column);
 
+        /// <summary>What the given function reads from each cell of the range, by row and column.</summary>
+        private object[,] PerCell(Func<Cell, object> read)
+        {
+            var values = new object[LastRow - Row + 1, LastColumn - Column + 1];
+            foreach (var (r, c) in Positions())
+            {
+                values[r - Row, c - Column] = read(Worksheet.GetCell(r, c));
+            }
+            return values;
+        }
+
         public bool HasArray => First?.ArrayRange != null;
 
         public object Value
         {
-            get
-            {
-                if (Count == 1 || Kind != RangeKind.Cells)
-                {
-                    return First?.Value;
-                }
-                var values = new object[LastRow - Row + 1, LastColumn - Column + 1];
-                foreach (var (r, c) in Positions())
-                {
-                    values[r - Row, c - Column] = Worksheet.GetCell(r, c)?.Value;
-                }
-                return values;
-            }
+            get => Count == 1 || Kind != RangeKind.Cells ? First?.Value : PerCell(cell => cell?.Value);
             set
             {
                 foreach (var (r, c) in Positions())
@@ -459,19 +458,7 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>A cell's formula (or value) as text; the cells' formulas for more than one cell.</summary>
         public object Formula
         {
-            get
-            {
-                if (Row == LastRow && Column == LastColumn)
-                {
-                    return FormulaText(First);
-                }
-                var formulas = new object[LastRow - Row + 1, LastColumn - Column + 1];
-                foreach (var (r, c) in Positions())
-                {
-                    formulas[r - Row, c - Column] = FormulaText(Worksheet.GetCell(r, c));
-                }
-                return formulas;
-            }
+            get => Row == LastRow && Column == LastColumn ? FormulaText(First) : PerCell(FormulaText);
             set
             {
                 var text = value?.ToString() ?? string.Empty;
