@@ -89,6 +89,12 @@ namespace RalvoNor.Addin.Excel.Tests
                 endpoint.Body = "{not json";
                 Assert.Equal(ApiErrorTypeEnum.Failed, Settings().ApiProcessError.PluginErrorType);
 
+                endpoint.Status = 403;
+                endpoint.Body = "";
+                var forbidden = Settings().ApiProcessError;
+                Assert.Equal(ApiErrorTypeEnum.BadResponse, forbidden.PluginErrorType);
+                Assert.Equal(Resources.InvalidAuthTokenStatusWebServerMessage, forbidden.ErrorResponse.Message);
+
                 endpoint.Status = 401;
                 endpoint.Body = "{\"errorCode\":\"InvalidToken\",\"message\":\"Session ended\"}";
                 var expired = Settings().ApiProcessError;
@@ -144,6 +150,12 @@ namespace RalvoNor.Addin.Excel.Tests
                 var check = App.CurrentApiRequestHandler.CheckForUpdates(App, new ApiProcess(App, (string)null)).Result;
                 Assert.True(check.WrappedData.UpdateAvailable);
                 Assert.Equal("fad95f43-4c39-42a7-8c7a-3c9ddb3c6912", check.WrappedData.LatestVersion.Id);
+
+                // A name that matches no test response turns injection off: the server answers.
+                config.TypeOfTestResponse = "NoSuchResponse";
+                check = App.CurrentApiRequestHandler.CheckForUpdates(App, new ApiProcess(App, (string)null)).Result;
+                Assert.Equal("5B1F2C3D-8E4A-4F6B-9C7D-0A1B2C3D4E5F", check.WrappedData.LatestVersion.Id);
+                Assert.False(config.InjectTestResponse);
             }
             finally
             {

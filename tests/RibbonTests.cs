@@ -133,8 +133,17 @@ namespace RalvoNor.Addin.Excel.Tests
             Assert.Equal(LatestVersion, App.GetRegistryKey(Resources.UpdateDialogRegistryKey));
             Assert.True(Button("Update").Visible);
 
+            // A sign-in window that another request queued as a macro: pressing Update leaves
+            // the main thread free to show it (the timer only ends a press that blocks).
+            var authentication = App.UserAuthentication;
+            authentication.SetTrueIfFalseLogInDialogOpen();
+            ExcelDna.Integration.ExcelAsyncUtil.QueueAsMacro(() => authentication.GetLogInDialogOpen = false);
+            using (new System.Threading.Timer(_ => authentication.GetLogInDialogOpen = false, null, 20000, -1))
+            {
+                Assert.True(_fixture.Host.Press("Update"));
+                Assert.True(authentication.GetLogInDialogOpen);
+            }
             var folder = App.RalvoNorFolderPath.TrimEnd('\\') + "/" + Resources.UpdateFolderPath;
-            Assert.True(_fixture.Host.Press("Update"));
             Assert.True(_fixture.WaitFor(() => Directory.Exists(folder) && Directory.GetFiles(folder).Any()));
             Assert.Equal(LatestVersion, App.GetRegistryKey(Resources.RegistryAddinGuidKey));
             Assert.Null(App.GetRegistryKey(Resources.UpdateDialogRegistryKey));

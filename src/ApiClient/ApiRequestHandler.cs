@@ -64,7 +64,9 @@ namespace RalvoNor.Addin.Excel.ApiClient
             {
                 // Polls every 250 ms while another request has the login dialog open or no user is
                 // signed in. The loop ends only when a user is authenticated with no dialog open,
-                // or when the application-level login token is cancelled.
+                // or when the application-level login token is cancelled. It awaits rather than
+                // sleeps, so a request started on Excel's main thread leaves that thread free to run
+                // a login window queued as a macro.
                 while (application.UserAuthentication.GetLogInDialogOpen || !application.UserAuthentication.UserIsAuthenticated)
                 {
                     if (application.UserAuthentication.ApplicationLevelLogInUserCancellationTokenSource.IsCancellationRequested)
@@ -78,7 +80,7 @@ namespace RalvoNor.Addin.Excel.ApiClient
                             }, ApiErrorTypeEnum.UserNotAuthenticated);
                     }
 
-                    Thread.Sleep(TimeSpan.FromMilliseconds(250));
+                    await Task.Delay(TimeSpan.FromMilliseconds(250)).ConfigureAwait(false);
                 }
 
                 // Checked again after the loop because the login can finish with the token already
@@ -263,14 +265,15 @@ namespace RalvoNor.Addin.Excel.ApiClient
 
                 // A 403 can carry an authentication reply instead of an error object. If the body
                 // does not parse as one, the JsonException is swallowed and the body is parsed
-                // again below as an ApiErrorResponse.
+                // again below as an ApiErrorResponse. An empty or "null" body gives no reply, which
+                // counts as an unknown status.
                 if (response.StatusCode == HttpStatusCode.Forbidden)
                 {
                     // Need to re authenticate
                     try
                     {
                         var responseObject = JsonConvert.DeserializeObject<AuthenticationResponse>(content);
-                        if (responseObject.Status == AuthenticationResponseStatusEnum.NewToken)
+                        if (responseObject?.Status == AuthenticationResponseStatusEnum.NewToken)
                         {
                             // Only the caller that flips the dialog flag from false to true
                             // re-authenticates with the new token. Concurrent requests skip this
@@ -309,7 +312,7 @@ namespace RalvoNor.Addin.Excel.ApiClient
                                     }, ApiErrorTypeEnum.BadResponse)
                                 .ConfigureAwait(false);
                         }
-                        else if (responseObject.Status == AuthenticationResponseStatusEnum.Failed)
+                        else if (responseObject?.Status == AuthenticationResponseStatusEnum.Failed)
                         {
                             // A failed authentication status is handed back through the caller's
                             // deserializer, letting the caller read the server's reply instead of
@@ -423,7 +426,7 @@ namespace RalvoNor.Addin.Excel.ApiClient
                             badResult, responseType);
                 }
 
-                Thread.Sleep(TimeSpan.FromMilliseconds(250));
+                await Task.Delay(TimeSpan.FromMilliseconds(250)).ConfigureAwait(false);
             }
 
             if (application.UserAuthentication.ApplicationLevelLogInUserCancellationTokenSource.IsCancellationRequested)

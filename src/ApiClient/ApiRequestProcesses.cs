@@ -15,8 +15,8 @@ namespace RalvoNor.Addin.Excel.ApiClient
 
 		internal void CancelProcess(string processId)
 		{
-			if (CurrentApiRequestProcesses.ContainsKey(processId))
-				CurrentApiRequestProcesses[processId].Cancel();
+			if (CurrentApiRequestProcesses.TryGetValue(processId, out var apiProcess))
+				apiProcess.Cancel();
 		}
 
 		internal void AddProcess(string processId, ApiProcess apiProcess)

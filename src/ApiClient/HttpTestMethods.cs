@@ -59,15 +59,15 @@ namespace RalvoNor.Addin.Excel.ApiClient
 				}
 				try
 				{
-					// CreateInstance returns null for an unknown name, and casting null succeeds,
-					// so only a type of the wrong kind reaches the fallbacks.
-					testToUse = (TestCase)Assembly.GetExecutingAssembly().CreateInstance(this.GetType().Namespace + "." + AddIn.GetRalvoNorApplication().CurrentApplicationConfig.TypeOfTestResponse, ignoreCase: true);
+					// CreateInstance returns null for an unknown name; that throws here as well, so
+					// an unknown name and a type of the wrong kind both reach the fallbacks.
+					testToUse = (TestCase)Assembly.GetExecutingAssembly().CreateInstance(this.GetType().Namespace + "." + AddIn.GetRalvoNorApplication().CurrentApplicationConfig.TypeOfTestResponse, ignoreCase: true) ?? throw new TypeLoadException();
 				}
 				catch (Exception)
 				{
 					try
 					{
-						testToUse = (TestCaseGroup)Assembly.GetExecutingAssembly().CreateInstance(this.GetType().Namespace + "." + AddIn.GetRalvoNorApplication().CurrentApplicationConfig.TypeOfTestResponse, ignoreCase: true);
+						testToUse = (TestCaseGroup)Assembly.GetExecutingAssembly().CreateInstance(this.GetType().Namespace + "." + AddIn.GetRalvoNorApplication().CurrentApplicationConfig.TypeOfTestResponse, ignoreCase: true) ?? throw new TypeLoadException();
 					}
 					catch (Exception)
 					{
