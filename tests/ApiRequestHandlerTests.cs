@@ -111,6 +111,9 @@ namespace RalvoNor.Addin.Excel.Tests
             var root = config.RootUrl;
             var proxy = new TcpListener(IPAddress.Loopback, 0);
             proxy.Start();
+            // The server's batch limit, applied as the start applies it (with a workbook open).
+            Settings().WrappedData.HandleResponse();
+            _fixture.Sheet();
             try
             {
                 // A server that only the proxy can reach (loopback addresses are never proxied).
@@ -130,6 +133,10 @@ namespace RalvoNor.Addin.Excel.Tests
 
                 config.ProxyType = "ntlm";
                 Assert.IsType<ArgumentException>(Assert.Throws<AggregateException>(() => Settings()).InnerException);
+                for (var i = 0; i < ApiFactRequestSettings.MaxBatchConcurrency; i++)
+                {
+                    _fixture.Sheet("A1\t=IS_Sector(\"X" + i + "\")");
+                }
             }
             finally
             {
@@ -137,6 +144,8 @@ namespace RalvoNor.Addin.Excel.Tests
                 config.UseNewRootUrl(root);
                 proxy.Stop();
             }
+            // The fact batches that failed on the proxy type gave their slots back.
+            Assert.Equal("Apple Inc.", _fixture.Sheet("A1\t=IS_CompanyName(\"AAPL\")").GetRange("A1").Value);
         }
 
         [Fact]

@@ -69,9 +69,9 @@ namespace RalvoNor.Addin.Excel.Tests
         public void ArrayRowsFollowTheirSequenceAndColumnsTheirColSeq()
         {
             var array = new ArrayFactResponse(@"{""columns"":[
+                {""col_name"":""date"",""col_type"":""Date"",""col_seq"":2},
                 {""col_name"":""ticker"",""col_type"":""String"",""col_seq"":0},
-                {""col_name"":""price"",""col_type"":""Price"",""col_seq"":1},
-                {""col_name"":""date"",""col_type"":""Date"",""col_seq"":2}],
+                {""col_name"":""price"",""col_type"":""Price"",""col_seq"":1}],
                 ""rows"":[
                 {""ticker"":""B"",""price"":""n/a"",""date"":""2024-1-5"",""sequence"":2},
                 {""ticker"":""A"",""price"":""1.5"",""date"":""2024-01-05"",""sequence"":1}]}").Deserialize();
@@ -105,6 +105,10 @@ namespace RalvoNor.Addin.Excel.Tests
             Assert.Equal(Error("Date", "DefaultDate"), sheet.GetRange("A5").Value);
             Assert.False(_fixture.Host.HasPendingTopics);
             book.Close();
+
+            // Only an error text counts as a referenced fact's errors, not any text with " is ".
+            Assert.Matches(FactUdf.FactErrorMessageRegex, "Ticker is Mandatory");
+            Assert.DoesNotMatch(FactUdf.FactErrorMessageRegex, "What is new");
         }
 
         [Fact]

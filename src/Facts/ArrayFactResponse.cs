@@ -23,9 +23,10 @@ namespace RalvoNor.Addin.Excel.Facts
             get
             {
                 var rowCount = OrderedRows.Count;
-                // The sequence column is appended last to the metadata list, so the first Count -
-                // 1 entries line up with value columns 1..n of each row.
                 var columnCount = this.ColumnsData.Count - 1; // -1 as we remove the sequence #
+                // Rows hold their values in col_seq order, so the column types are read in the same
+                // order.
+                var orderedColumns = this.ColumnsData.Columns.OrderBy(c => c.ColumnSequence).ToList();
 
                 object[,] rowsObject = new object[rowCount, columnCount];
 
@@ -33,10 +34,9 @@ namespace RalvoNor.Addin.Excel.Facts
                 {
                     for (var col = 0; col < columnCount; col++)
                     {
-                        // Row value col + 1 is paired with metadata col because the sequence value
-                        // sits at index 0. The pairing holds only if the remaining columns are
-                        // listed in col_seq order in the JSON.
-                        rowsObject[row, col] = ConvertValue(OrderedRows[row][col + 1], ColumnsData.Columns[col].ColumnType);
+                        // The sequence value and its column sit at index 0, so value col + 1 is
+                        // cell col.
+                        rowsObject[row, col] = ConvertValue(OrderedRows[row][col + 1], orderedColumns[col + 1].ColumnType);
                     }
                 }
                 return rowsObject;

@@ -271,8 +271,8 @@ namespace RalvoNor.Addin.Excel.Facts
         {
             lock (_lock)
             {
-                // This compares references, and the caller object is created new for every Run.
-                // Any existing batch is therefore queued before the new call is added.
+                // FunctionCallerObject's != compares workbook names, so a call from another
+                // workbook queues the existing batch before the new call is added.
                 if (_currentBatch.CallerInfo != callerInfo)
                 {
                     // send currently builing batch for processing
@@ -354,8 +354,8 @@ namespace RalvoNor.Addin.Excel.Facts
                 return;
             }
 
-            // Each slot is released only in the OnlyOnRanToCompletion continuation, so a faulted
-            // or canceled request never gives its slot back.
+            // Each slot is released in the second continuation, which runs however the request
+            // ends.
             _queueLock.Wait();
 
             var process = new ApiProcess(AddIn.GetRalvoNorApplication(), batch.CallerInfo.WorkbookName, batch.ProcessId);
@@ -409,9 +409,9 @@ namespace RalvoNor.Addin.Excel.Facts
                 {
                     foreach (var asyncCall in batch.Batch)
                     {
-                        // All calls share the one exception. SetException throws if a call was
-                        // already completed in the loop above.
-                        asyncCall.TaskCompletionSource.SetException(x);
+                        // All calls share the one exception; a call already completed in the loop
+                        // above keeps its result.
+                        asyncCall.TaskCompletionSource.TrySetException(x);
                     }
 
                     process.RemoveProcess(AddIn.GetRalvoNorApplication());
@@ -425,15 +425,20 @@ namespace RalvoNor.Addin.Excel.Facts
                 // batch can start.
                 _queueLock.Release();
 
+                // Calls the first continuation already completed keep their results; a request
+                // that failed after the cancellation hands its exception to the rest.
                 if (process.IsCancellationRequested)
                 {
                     foreach (var asyncCall in batch.Batch)
                     {
-                        asyncCall.TaskCompletionSource.SetResult(t.Result.ApiProcessError);
+                        if (t.IsFaulted)
+                            asyncCall.TaskCompletionSource.TrySetException(t.Exception.InnerException);
+                        else
+                            asyncCall.TaskCompletionSource.TrySetResult(t.Result.ApiProcessError);
                     }
                 }
 
-            }, TaskContinuationOptions.OnlyOnRanToCompletion);
+            });
 
         }
 

@@ -44,13 +44,14 @@ namespace RalvoNor.Addin.Excel.Facts
                 throw new ArgumentNullException("All information missing for Fact request");
             }
 
-            // The key is argument 1's text followed by each element of the argument 2 array, with
-            // "_" for blank, empty or missing values so they all give the same key.
+            // The key is argument 1's text followed by each element of the argument 2 array, each
+            // after a "|", with "_" for blank, empty or missing values so they all give the same key.
             var stringBuilder = new StringBuilder(arguments.GetArgument(1).ToString());
             if (arguments.GetArgument(2) is object[] array && array.Any())
             {
                 foreach(object parameter in array)
                 {
+                    stringBuilder.Append('|');
                     if (parameter is string)
                     {
                         stringBuilder.Append(string.IsNullOrEmpty(parameter.ToString()) ? "_" : parameter.ToString());

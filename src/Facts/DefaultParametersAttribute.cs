@@ -52,6 +52,7 @@ namespace RalvoNor.Addin.Excel.Facts
                 // Register the book so the login dialog is not triggered while it is calculating on opening.
                 ralvoNorApp.BooksCalculatingOnOpening.AddBook(workbookName);
                 args.Proceed();
+                return;
             }
             else
             {

@@ -19,7 +19,7 @@ public static class FactUdf
     internal static readonly AsyncBatchUtil<FactStandardResponse> BatchRunner = new (FactIdentities.RunBatch<FactStandardResponse>);
 
     public static Regex FactErrorMessageRegex = new Regex(
-        $"^Errors: [{FactParameterErrorsEnum.InvalidQuarter.EnumDescription()}|{FactParameterErrorsEnum.InvalidDay.EnumDescription()}]|.* is [{FactParameterErrorsEnum.DefaultDate.EnumDescription()}|{FactParameterErrorsEnum.ReferencedFactWithErrors.EnumDescription()}|{FactParameterErrorsEnum.InvalidDate.EnumDescription()}|{FactParameterErrorsEnum.Mandatory.EnumDescription()}|{FactParameterErrorsEnum.WhiteSpace.EnumDescription()}].*", RegexOptions.Compiled);
+        $"^Errors: ({FactParameterErrorsEnum.InvalidQuarter.EnumDescription()}|{FactParameterErrorsEnum.InvalidDay.EnumDescription()})|.* is ({FactParameterErrorsEnum.DefaultDate.EnumDescription()}|{FactParameterErrorsEnum.ReferencedFactWithErrors.EnumDescription()}|{FactParameterErrorsEnum.InvalidDate.EnumDescription()}|{FactParameterErrorsEnum.Mandatory.EnumDescription()}|{FactParameterErrorsEnum.WhiteSpace.EnumDescription()}).*", RegexOptions.Compiled);
     internal static object ReturnHelper(object returnValue, ExcelReference excref = null)
     {
         if (returnValue is FactParameterErrorsEnum error && error == FactParameterErrorsEnum.DependentFunction)

@@ -14,7 +14,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.ShortInterest
 	public static class ShortInterestDateClass
 	{
 		[ExcelFunctionDoc(Name = "IS_ShortInterestDate",
-			Category = "Verity Earnings Transcript", Description = "The settlement date of the most recent Short Interest number.", Summary = "Full Summary Description", Returns = "Date", Remarks = "Usage Comments", HelpTopic = "https://docs.example/download.php?id=1195", IsVolatile = false, IsMacroType = true)]
+			Category = "Verity Short Interest", Description = "The settlement date of the most recent Short Interest number.", Summary = "Full Summary Description", Returns = "Date", Remarks = "Usage Comments", HelpTopic = "https://docs.example/download.php?id=1195", IsVolatile = false, IsMacroType = true)]
 		[ValidateParameters]
 		[UpdateExcelDateParameters]
 		public static object ShortInterestDate([ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")]
