@@ -345,9 +345,9 @@ namespace RalvoNor.Addin.Excel
         internal void UpdateRegistryKey(string keyName, string keyValue)
         {
             var wow = Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32;
-            var rkLm = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, wow);
+            using var rkLm = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, wow);
 
-            var rootKey =
+            using var rootKey =
             rkLm.OpenSubKey(Resources.RegistryKeysRoot, true);
 
             rootKey?.SetValue(keyName, keyValue, RegistryValueKind.String);
@@ -356,9 +356,9 @@ namespace RalvoNor.Addin.Excel
         internal string GetRegistryKey(string keyName)
         {
             var wow = Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32;
-            var rkLm = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, wow);
+            using var rkLm = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, wow);
 
-            var rootKey =
+            using var rootKey =
                 rkLm.OpenSubKey(Resources.RegistryKeysRoot, true);
 
             if (rootKey != null)
@@ -377,9 +377,9 @@ namespace RalvoNor.Addin.Excel
         internal void DeleteRegistryKey(string keyName)
         {
             var wow = Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32;
-            var rkLm = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, wow);
+            using var rkLm = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, wow);
 
-            var rootKey =
+            using var rootKey =
                 rkLm.OpenSubKey(Resources.RegistryKeysRoot, true);
 
             if (rootKey != null)
@@ -561,6 +561,8 @@ namespace RalvoNor.Addin.Excel
                         MessageBoxIcon.Exclamation) == DialogResult.OK)
                     {
                         model.Save();
+                        // A workbook saved for the first time only now has its folder and name.
+                        copyPath = model.Path + @"\Copy_" + model.Name;
                     }
                     else
                     {
@@ -609,9 +611,10 @@ namespace RalvoNor.Addin.Excel
 
         internal int GetCurrentNetVersion()
         {
-            var rkLm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
+            using var rkLm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
 
-            using (var ndpKey = rkLm.OpenSubKey(Is64BitAddin ?
+            // A 32-bit Windows has no Wow6432Node: its own key is the one to read.
+            using (var ndpKey = rkLm.OpenSubKey(Is64BitAddin || !Environment.Is64BitOperatingSystem ?
                        @"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full\"
                        : @"SOFTWARE\Wow6432Node\Microsoft\NET Framework Setup\NDP\v4\Full\"))
 
