@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using Common.Logging;
@@ -47,9 +48,10 @@ namespace RalvoNor.Addin.Excel.UI.GenericWindow
                     // DataContext must be set before LoadLogFile so the screen binds to the view
                     // model being filled.
                     DataContext = viewModel;
-                    ((SystemLogViewModel)viewModel.CurrentViewModel).LoadLogFile();
+                    ((SystemLogViewModel)viewModel.CurrentViewModel).LoadLogFile().ContinueWith(t =>
+                        Commonlogger.Error(@"Failed to load the log files: " + t.Exception.ExceptionInfo()), TaskContinuationOptions.OnlyOnFaulted);
                     // Not awaited: loading continues while the dialog opens, with the text showing
-                    // "Loading..." until it finishes.
+                    // "Loading..." until it finishes; a failure is logged.
                     this.CentreWindow();
                     ShowDialog();
                 }

@@ -90,6 +90,21 @@ namespace RalvoNor.Addin.Excel.UI.Logging.ViewModel
             });
         }
 
+        /// <summary>
+        /// Zips a log the logger may still have open for writing, which CreateEntryFromFile's
+        /// read-only sharing would refuse.
+        /// </summary>
+        private static void WriteSafeCreateEntryFromFile(System.IO.Compression.ZipArchive archive, string path, string entryName)
+        {
+            var zipEntry = archive.CreateEntry(entryName);
+            zipEntry.LastWriteTime = File.GetLastWriteTime(path);
+            using (var log = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (var entry = zipEntry.Open())
+            {
+                log.CopyTo(entry);
+            }
+        }
+
         private ICommand _emailLog;
         public ICommand EmailLogCommand
         {
@@ -132,7 +147,7 @@ namespace RalvoNor.Addin.Excel.UI.Logging.ViewModel
 
                     if (File.Exists(logFile))
                     {
-                        System.IO.Compression.ZipFileExtensions.CreateEntryFromFile(compressedFileStream, logFile, logFileName + @".log");
+                        WriteSafeCreateEntryFromFile(compressedFileStream, logFile, logFileName + @".log");
                     }
 
                     // Also includes rolled-over files .1 to .5; any beyond 5 are left out.
@@ -140,7 +155,7 @@ namespace RalvoNor.Addin.Excel.UI.Logging.ViewModel
                     {
                         if (File.Exists(logFile + @"." + i))
                         {
-                            System.IO.Compression.ZipFileExtensions.CreateEntryFromFile(compressedFileStream, logFile + @"." + i, logFileName + @".log." + i);
+                            WriteSafeCreateEntryFromFile(compressedFileStream, logFile + @"." + i, logFileName + @".log." + i);
                         }
                     }
 
@@ -148,14 +163,14 @@ namespace RalvoNor.Addin.Excel.UI.Logging.ViewModel
 
                     if (File.Exists(masterLogFile))
                     {
-                        System.IO.Compression.ZipFileExtensions.CreateEntryFromFile(compressedFileStream, masterLogFile, masterLogFileName + @".log");
+                        WriteSafeCreateEntryFromFile(compressedFileStream, masterLogFile, masterLogFileName + @".log");
                     }
 
                     for (var i = 1; i <= 5; ++i)
                     {
                         if (File.Exists(masterLogFile + @"." + i))
                         {
-                            System.IO.Compression.ZipFileExtensions.CreateEntryFromFile(compressedFileStream, masterLogFile + @"." + i, masterLogFileName + @".log." + i);
+                            WriteSafeCreateEntryFromFile(compressedFileStream, masterLogFile + @"." + i, masterLogFileName + @".log." + i);
                         }
                     }
                 }

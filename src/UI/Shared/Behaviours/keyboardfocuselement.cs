@@ -20,12 +20,13 @@ namespace RalvoNor.Addin.Excel.UI.Shared.Behaviours
         }
 
         /// <summary>
-        /// Only Controls can take keyboard focus here; other elements are ignored.
+        /// Only Controls can take keyboard focus here, and only when the flag is set; other
+        /// elements and a cleared flag are ignored.
         /// </summary>
         private static void OnKeyboardFocusChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             // ReSharper disable once AssignNullToNotNullAttribute
-            if (!(sender is Control control))
+            if (!(sender is Control control) || !(bool)e.NewValue)
             {
                 return;
             }
