@@ -521,7 +521,7 @@ namespace RalvoNor.Addin.Excel.ApiClient
             var request = new AuthenticationRequest() { User = email, Password = password };
             var json = JsonConvert.SerializeObject(request);
             // The relative path is resolved against the configured trunk URL set as BaseAddress.
-            var url = "excel/login.php";
+            var url = ApiRequestSettings.AuthenticationRequestUrl;
             return await SendRequest(RequestType.PostJson, null, json, url, JsonConvert.DeserializeObject<AuthenticationResponse>, application, apiProcess, true);
         }
 
@@ -529,7 +529,7 @@ namespace RalvoNor.Addin.Excel.ApiClient
         {
             var request = new LogoutRequest() { AuthToken = token };
             var json = JsonConvert.SerializeObject(request);
-            var url = "excel/logout.php";
+            var url = ApiRequestSettings.LogoutRequestUrl;
             return await SendRequest(RequestType.PostJson, null, json, url, JsonConvert.DeserializeObject<LogoutResponse>, application, apiProcess, true);
         }
 
@@ -540,7 +540,7 @@ namespace RalvoNor.Addin.Excel.ApiClient
                 CurrentVersionGuid = "7395468C-7D63-410C-8ADA-897310B63EBC", CurrentNetVersion = AddIn.GetRalvoNorApplication().GetCurrentNetVersion()
             };
             var json = JsonConvert.SerializeObject(request);
-            var url = "excel/versioncheck.php";
+            var url = ApiRequestSettings.VersionCheckUrl;
             return await SendRequest(RequestType.PostJson, null, json, url, JsonConvert.DeserializeObject<ApiResponseAddinVersion>, application, apiProcess);
         }
 
@@ -556,10 +556,10 @@ namespace RalvoNor.Addin.Excel.ApiClient
             // holding default values are left out of the JSON.
             var json = JsonConvert.SerializeObject(batch, new JsonSerializerSettings
             {
-                DateFormatString = "yyyy-MM-dd",
+                DateFormatString = ApiRequestSettings.ProcessBatchDateFormat,
                 DefaultValueHandling = DefaultValueHandling.Ignore
             });
-            var url = "excel/fact.php";
+            var url = ApiRequestSettings.FactRequestUrl;
             return await SendRequest(RequestType.PostJson, null, json, url,
                     response => JsonConvert.DeserializeObject<FactBatchResponse<T>>(response), application,
                     apiProcess);
@@ -569,7 +569,7 @@ namespace RalvoNor.Addin.Excel.ApiClient
         {
             // The token travels in the body as well as in the request headers.
             var json = JsonConvert.SerializeObject(new ApiSettingsRequest { Token = application.UserAuthentication.AuthenticationToken });
-            var url = "excel/settings.php";
+            var url = ApiRequestSettings.SettingsUrl;
             return await SendRequest(RequestType.PostJson, null, json, url, JsonConvert.DeserializeObject<ApiSettingsResponse>, application, apiProcess, true).ConfigureAwait(false);
         }
     }
