@@ -451,7 +451,7 @@ namespace RalvoNor.Addin.Excel.ApiClient
         private void ExpiredTokenLogIn(RalvoNorApplication application, ApiProcess apiProcess, 
             string errorMessage, bool runDefaultChangeCheck = true)
         {
-            var startingLocal = application.UserAuthentication.UserLocale;
+            var startingLocale = application.UserAuthentication.UserLocale;
             application.LogOut(false, false);
             var popupWindow = new GenericWindow();
             popupWindow.StartGenericWindowForAuthentication(AddIn.GetRalvoNorApplication(), new ApiProcess(application, apiProcess.WorkbookName, null),
@@ -461,9 +461,9 @@ namespace RalvoNor.Addin.Excel.ApiClient
             // authentication and cancellation state.
             application.UserAuthentication.GetLogInDialogOpen = false;
 
-            var finishingLocate = application.UserAuthentication.UserLocale;
+            var finishingLocale = application.UserAuthentication.UserLocale;
             // if they were logged in out and back in again but in a different language
-            if (runDefaultChangeCheck && startingLocal != finishingLocate)
+            if (runDefaultChangeCheck && startingLocale != finishingLocale)
             {
                 // cancel the system - results will now show authentication failed
                 if (!application.UserAuthentication.ApplicationLevelLogInUserCancellationTokenSource.IsCancellationRequested)
