@@ -25,22 +25,22 @@ namespace RalvoNor.Addin.Excel.ApiClient
 
 		private readonly ILog _commonlogger = LogManager.GetLogger<ApiRequestTypeWrapper<T>>();
 
-		internal ApiRequestTypeWrapper(T type, string error = null)
+		internal ApiRequestTypeWrapper(T data, string error = null)
 		{
-			WrappedData = type;
+			WrappedData = data;
 			ErrorData = error;
 		}
 
-		internal ApiRequestTypeWrapper(T type, FactResponseTypeEnum formatType, string error = null)
+		internal ApiRequestTypeWrapper(T data, FactResponseTypeEnum formatType, string error = null)
 		{
-			WrappedData = type;
+			WrappedData = data;
 			FormatType = formatType;
 			ErrorData = error;
 		}
 
-		internal ApiRequestTypeWrapper(T type, ApiErrorResponse errorResponse, ApiErrorTypeEnum pluginErrorType, bool alreadyLoggedException = false)
+		internal ApiRequestTypeWrapper(T data, ApiErrorResponse errorResponse, ApiErrorTypeEnum pluginErrorType, bool alreadyLoggedException = false)
 		{
-			WrappedData = type;
+			WrappedData = data;
 			ApiProcessError = new ApiProcessError(errorResponse, pluginErrorType);
 
 			// Invalid-token errors, expired accounts and cancelled tasks are not logged, and

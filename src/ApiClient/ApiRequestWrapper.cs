@@ -17,9 +17,9 @@ namespace RalvoNor.Addin.Excel.ApiClient
 			get { return typeof(T); }
 		}
 
-		internal ApiRequestWrapper(T type, ApiRequestError error = null)
+		internal ApiRequestWrapper(T data, ApiRequestError error = null)
 		{
-			WrappedData = type;
+			WrappedData = data;
 			Error = error;
 		}
 	}
