@@ -116,14 +116,13 @@ namespace RalvoNor.Addin.Excel.Facts
                         return Double.Parse(valueToConvert);
                     case FactResponseTypeEnum.Date:
                         DateTime convertedDate;
-                        var stringDate = valueToConvert;
                         // Only the exact yyyy-MM-dd form is accepted. A string like 2024-1-5
                         // becomes the error text instead of a date.
-                        if (stringDate != "" && DateTime.TryParseExact(stringDate, "yyyy-MM-dd", null, System.Globalization.DateTimeStyles.None, out convertedDate))
+                        if (valueToConvert != "" && DateTime.TryParseExact(valueToConvert, "yyyy-MM-dd", null, System.Globalization.DateTimeStyles.None, out convertedDate))
                         {
                             return convertedDate;
                         }
-                        return "Empty or badly formatted date: " + stringDate;
+                        return "Empty or badly formatted date: " + valueToConvert;
                     default:
                         return valueToConvert;
                 }
