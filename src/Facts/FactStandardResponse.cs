@@ -42,8 +42,8 @@ namespace RalvoNor.Addin.Excel.Facts
     {
       // A missing value or any error text short-circuits to an empty wrapper carrying the error,
       // so no conversion is attempted.
-      var wrappedResult = Value == null;
-      if (wrappedResult || Error != null)
+      dynamic wrappedResult;
+      if (Value == null || Error != null)
         return new ApiRequestTypeWrapper<dynamic>(null, Error);
       // Any cast or parse failure below becomes a BadResponse error result instead of escaping to
       // the caller.
