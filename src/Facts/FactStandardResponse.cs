@@ -52,8 +52,7 @@ namespace RalvoNor.Addin.Excel.Facts
         switch (Type)
         {
           case FactResponseTypeEnum.String:
-            var myText = new TextFactResponse { TextValue = (string)Value };
-            wrappedResult = new ApiRequestTypeWrapper<TextFactResponse>(myText, FactResponseTypeEnum.String, Error);
+            wrappedResult = new ApiRequestTypeWrapper<TextFactResponse>(new TextFactResponse { TextValue = (string)Value }, FactResponseTypeEnum.String, Error);
             break;
           // All numeric kinds share one double conversion and keep their own Type, so the cell can
           // format them differently.
@@ -98,8 +97,7 @@ namespace RalvoNor.Addin.Excel.Facts
 
           // Unknown types fall back to text and are reported as String.
           default:
-            var myText2= new TextFactResponse { TextValue = (string)Value };
-            wrappedResult = new ApiRequestTypeWrapper<TextFactResponse>(myText2, FactResponseTypeEnum.String, Error);
+            wrappedResult = new ApiRequestTypeWrapper<TextFactResponse>(new TextFactResponse { TextValue = (string)Value }, FactResponseTypeEnum.String, Error);
             break;
         }
       }
