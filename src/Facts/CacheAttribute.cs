@@ -101,19 +101,19 @@ namespace RalvoNor.Addin.Excel.Facts
             }
             else if (XlCall.Excel(XlCall.xlfCaller) is ExcelReference excelReference)
             {
-                object obj = XlCall.Excel(XlCall.xlSheetNm, new object[] {excelReference});
+                object sheetName = XlCall.Excel(XlCall.xlSheetNm, new object[] {excelReference});
                 // Group 1 of the workbook regex is the book name taken from the sheet name text.
-                string bookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match((string) obj).Groups[1].Value;
+                string bookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match((string) sheetName).Groups[1].Value;
                 // The prefix is passed as the instance, so the null check on it only fails when
                 // the prefix is null.
                 string key = GetCacheKey(this._prefix, args.Arguments);
-                object obj2 = key == null
+                object cachedValue = key == null
                     ? null
                     : AddIn.GetRalvoNorApplication().FactCache.GetItemForBook(bookName, key);
 
-                if (obj2 != null)
+                if (cachedValue != null)
                 {
-                    args.ReturnValue = obj2;
+                    args.ReturnValue = cachedValue;
                     args.FlowBehavior = FlowBehavior.Return;
                 }
                 else
@@ -139,8 +139,8 @@ namespace RalvoNor.Addin.Excel.Facts
                 return;
             }
 
-            object o = XlCall.Excel(XlCall.xlSheetNm, new object[] {excelReference});
-            string bookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match((string) o).Groups[1].Value;
+            object sheetName = XlCall.Excel(XlCall.xlSheetNm, new object[] {excelReference});
+            string bookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match((string) sheetName).Groups[1].Value;
             string key = (string) args.MethodExecutionTag;
 
             // #N/A and API error results are not cached, so the next recalculation asks the

@@ -35,8 +35,8 @@ namespace RalvoNor.Addin.Excel.Facts
             }
 
             RalvoNorApplication ralvoNorApp = AddIn.GetRalvoNorApplication();
-            object returnValue = XlCall.Excel(XlCall.xlSheetNm, new object[]{reference});
-            string workbookName = ralvoNorApp.WorkbookNameRegex.Match((string)returnValue).Groups[1].Value;
+            object sheetName = XlCall.Excel(XlCall.xlSheetNm, new object[]{reference});
+            string workbookName = ralvoNorApp.WorkbookNameRegex.Match((string)sheetName).Groups[1].Value;
             
             // Recalculation on book open event must happen before login dialog can be shown
             if (ralvoNorApp.BooksCalculatingOnOpening.IsBookCalculating(workbookName))
