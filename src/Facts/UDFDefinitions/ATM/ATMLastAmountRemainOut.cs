@@ -41,11 +41,11 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.ATM
             var activeSheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
             // Groups[1] of the workbook regex keys the batch; if the regex does not match, this is
             // an empty string, not null.
-            string activeWorksheet = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(activeSheetName).Groups[1].Value;
+            string workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(activeSheetName).Groups[1].Value;
 
             var args = new object[] { ticker };
 
-            var result = FactUdf.BatchRunner.Run(activeWorksheet, FactIdentities.FactUdfNameEnum.FactAtmLastAmountRemainOut, args);
+            var result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactAtmLastAmountRemainOut, args);
             // An #N/A result goes back without the caller reference, so ReturnHelper is not tied
             // to the cell for it.
             if (result is ExcelError error && error == ExcelError.ExcelErrorNA)

@@ -43,8 +43,8 @@
             }
 
             // Reading the sheet name of the caller requires the macro type registration.
-            var wbName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
-            var sheetName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(wbName).Groups[1].Value;
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 
             // Holds only the ticker, matching the constructor of FactBuyback1YrReturn after the
             // request id.
@@ -53,7 +53,7 @@
                 ticker,
             };
 
-            var result = FactUdf.BatchRunner.Run(sheetName, FactIdentities.FactUdfNameEnum.FactBuyback1YrReturn,
+            var result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactBuyback1YrReturn,
                 parameters);
 
             // #N/A is returned without the caller; other errors go through the caller overload.

@@ -41,8 +41,8 @@
             }
 
             // Reading the sheet name of the caller requires the macro type registration.
-            var wbName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
-            var sheetName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(wbName).Groups[1].Value;
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 
             // Holds only the ticker, matching the constructor of FactBuyback4QtrAvgPrice.
             object[] parameters =
@@ -50,7 +50,7 @@
                 ticker,
             };
 
-            var result = FactUdf.BatchRunner.Run(sheetName, FactIdentities.FactUdfNameEnum.FactBuyback4QtrAvgPrice,
+            var result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactBuyback4QtrAvgPrice,
                 parameters);
 
             // #N/A is returned without the caller; everything else uses the caller overload.

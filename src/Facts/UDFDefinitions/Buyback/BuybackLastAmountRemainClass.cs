@@ -33,15 +33,15 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback {
                 return wizardResult;
             }
 
-            string workbookName = (string)XlCall.Excel(XlCall.xlSheetNm, excelRef);
+            string sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, excelRef);
             // The workbook key comes from capture group 1 of the application regex; if the sheet
             // name does not match, Groups[1].Value is an empty string rather than an exception.
-            string workbookGuid = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbookName).Groups[1].Value;
+            string workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
             var args = new object[] { ticker };
 
             // The enum member must match the FactBuybackLastAmountRemain request type; args order
             // must match that type's constructor after requestId.
-            var result = FactUdf.BatchRunner.Run(workbookGuid, FactIdentities.FactUdfNameEnum.FactBuybackLastAmountRemain, args);
+            var result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactBuybackLastAmountRemain, args);
             // The N/A result is returned without the caller reference, unlike every other outcome,
             // which is passed with excelRef.
             if(result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA) {

@@ -33,15 +33,15 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback {
                 return wizardResult;
             }
 
-            string workbookName = (string)XlCall.Excel(XlCall.xlSheetNm, excelRef);
+            string sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, excelRef);
             // Group 1 of the workbook-name regex keys the batch; a sheet name that does not match
             // yields an empty key and does not throw.
-            string workbookGuid = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbookName).Groups[1].Value;
+            string workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
             var args = new object[] { ticker };
 
             // This must name FactBuybackLastAmountRemainOut, the outstanding-share percentage, not
             // the dollar-value fact; args supply the ticker for that request's constructor.
-            var result = FactUdf.BatchRunner.Run(workbookGuid, FactIdentities.FactUdfNameEnum.FactBuybackLastAmountRemainOut, args);
+            var result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactBuybackLastAmountRemainOut, args);
             // For N/A, the caller reference is deliberately withheld from ReturnHelper, while
             // every other result keeps it.
             if(result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA) {

@@ -33,15 +33,15 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback {
                 return wizardResult;
             }
 
-            string workbookName = (string)XlCall.Excel(XlCall.xlSheetNm, excelRef);
+            string sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, excelRef);
             // The batch key is regex capture group 1 of the sheet name; when there is no match the
             // key is an empty string.
-            string workbookGuid = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbookName).Groups[1].Value;
+            string workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
             var args = new object[] { ticker };
 
             // Fact enum and args must line up with FactBuybackLastAvgPrice, whose constructor
             // takes the ticker after requestId.
-            var result = FactUdf.BatchRunner.Run(workbookGuid, FactIdentities.FactUdfNameEnum.FactBuybackLastAvgPrice, args);
+            var result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactBuybackLastAvgPrice, args);
             // N/A is passed through with a null reference; all other results are passed with the
             // caller reference.
             if(result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA) {

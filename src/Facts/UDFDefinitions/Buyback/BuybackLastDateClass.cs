@@ -37,15 +37,15 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback {
                 return wizardResult;
             }
 
-            string workbookName = (string)XlCall.Excel(XlCall.xlSheetNm, excelRef);
+            string sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, excelRef);
             // The workbook key is capture group 1 of the sheet name; a non-matching name gives an
             // empty key without throwing.
-            string workbookGuid = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbookName).Groups[1].Value;
+            string workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
             var args = new object[] { ticker };
 
             // The fact requested is FactBuybackLastDate, whose documented return type is Date,
             // unlike the three Double functions; only the ticker goes in args.
-            var result = FactUdf.BatchRunner.Run(workbookGuid, FactIdentities.FactUdfNameEnum.FactBuybackLastDate, args);
+            var result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactBuybackLastDate, args);
             // N/A skips the caller reference; any other result, including the date value, is
             // passed with excelRef so ReturnHelper can use the calling cell.
             if(result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA) {

@@ -49,10 +49,10 @@
 
             // Only valid because the function is macro type; a plain worksheet function could not
             // make this call.
-            var wbName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
             // The first regex group of the sheet name picks out the key under which requests from
             // this sheet are batched.
-            var sheetName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(wbName).Groups[1].Value;
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 
             // The order must match the constructor of FactEarningsTranscriptDate after the request
             // id: ticker, then quarter.
@@ -62,7 +62,7 @@
                 quarter
             };
 
-            var result = FactUdf.BatchRunner.Run(sheetName, FactIdentities.FactUdfNameEnum.FactEarningsTranscriptDate,
+            var result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactEarningsTranscriptDate,
                 parameters);
 
             // #N/A is returned without the caller, so it is not tied to the cell; every other

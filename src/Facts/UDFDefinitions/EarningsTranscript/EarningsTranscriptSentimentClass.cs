@@ -45,8 +45,8 @@
             }
 
             // Reading the sheet name of the caller requires the macro type registration.
-            var wbName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
-            var sheetName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(wbName).Groups[1].Value;
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 
             // Ticker then quarter, matching the constructor of FactEarningsTranscriptSentiment.
             object[] parameters =
@@ -55,7 +55,7 @@
                 quarter
             };
 
-            var result = FactUdf.BatchRunner.Run(sheetName, FactIdentities.FactUdfNameEnum.FactEarningsTranscriptSentiment,
+            var result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactEarningsTranscriptSentiment,
                 parameters);
 
             // #N/A skips both the caller overload and the resize step.

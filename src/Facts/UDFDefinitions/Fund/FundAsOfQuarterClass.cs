@@ -30,17 +30,17 @@ public static class FundAsOfQuarterClass
         // A non-null value here ends the call early, so no request is queued.
         if (handleFunctionWizardAndNoAuthentication != null) return handleFunctionWizardAndNoAuthentication;
 
-        var fn = XlCall.Excel(XlCall.xlSheetNm, rng) as string;
+        var sheetName = XlCall.Excel(XlCall.xlSheetNm, rng) as string;
         // Group 1 of the workbook-name pattern keys the batch, so all cells in one workbook share
         // a batch.
-        var workbookUuid = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(fn).Groups[1].Value;
+        var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 
         var args = new object[]
         {
             rptcik,
         };
 
-        var results = FactUdf.BatchRunner.Run(workbookUuid, FactIdentities.FactUdfNameEnum.FactFundAsOfQuarter, args);
+        var results = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactFundAsOfQuarter, args);
 
         // An #N/A result is returned without the caller, so it is not tied to the cell.
         return results is ExcelError.ExcelErrorNA ? FactUdf.ReturnHelper(results) : FactUdf.ReturnHelper(results, rng);

@@ -36,9 +36,9 @@ public static class FundAvgSellPriceClass
         // A non-null value here ends the call early, so no request is queued.
         if (handleFunctionWizardAndNoAuthentication != null) return handleFunctionWizardAndNoAuthentication;
 
-        var fn = XlCall.Excel(XlCall.xlSheetNm, rng) as string;
+        var sheetName = XlCall.Excel(XlCall.xlSheetNm, rng) as string;
         // Group 1 of the workbook-name pattern keys the batch for this workbook.
-        var workbookUuid = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(fn).Groups[1].Value;
+        var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 
         // The argument order must match the FactFundAvgSellPrice constructor after requestId:
         // ticker, rptcik, period.
@@ -49,7 +49,7 @@ public static class FundAvgSellPriceClass
             period,
         };
 
-        var results = FactUdf.BatchRunner.Run(workbookUuid, FactIdentities.FactUdfNameEnum.FactFundAvgSellPrice, args);
+        var results = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactFundAvgSellPrice, args);
 
         // An #N/A result is returned without the caller, so it is not tied to the cell.
         return results is ExcelError.ExcelErrorNA ? FactUdf.ReturnHelper(results) : FactUdf.ReturnHelper(results, rng);

@@ -52,9 +52,9 @@ public static class FundCountOwnedByTypeClass
         // A non-null value here ends the call early, so no request is queued.
         if (handleFunctionWizardAndNoAuthentication != null) return handleFunctionWizardAndNoAuthentication;
 
-        var fn = XlCall.Excel(XlCall.xlSheetNm, rng) as string;
+        var sheetName = XlCall.Excel(XlCall.xlSheetNm, rng) as string;
         // Group 1 of the workbook-name pattern keys the batch for this workbook.
-        var workbookUuid = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(fn).Groups[1].Value;
+        var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 
         // These five values are passed positionally in this order: ticker, quarter, fundtype,
         // classtype, minpctport.
@@ -67,7 +67,7 @@ public static class FundCountOwnedByTypeClass
             minpctport,
         };
 
-        var results = FactUdf.BatchRunner.Run(workbookUuid, FactIdentities.FactUdfNameEnum.FactFundCountOwnedByType, args);
+        var results = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactFundCountOwnedByType, args);
 
         // An #N/A result is returned without the caller, so it is not tied to the cell.
         return results is ExcelError.ExcelErrorNA ? FactUdf.ReturnHelper(results) : FactUdf.ReturnHelper(results, rng);

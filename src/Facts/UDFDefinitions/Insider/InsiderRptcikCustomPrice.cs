@@ -74,14 +74,14 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
 
             // xlSheetNm yields the bracketed book name followed by the sheet name, which the regex
             // below reduces to an identifier.
-            var workbookName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
 
             // Group 1 of the workbook regex becomes the batch key; if the regex does not match,
             // this is an empty string rather than an exception.
-            var raw1 =
+            var workbookName =
                 AddIn.GetRalvoNorApplication()
                     .WorkbookNameRegex
-                    .Match(workbookName)
+                    .Match(sheetName)
                     .Groups[1].Value;
             // Seven arguments go in constructor order after the request ID, and the dates stay as
             // objects so the constructor can spot empty or missing cells.
@@ -99,7 +99,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
             // The runner batches this request under the workbook key and may return an ExcelError
             // instead of a result string.
             var commandResultString =
-                FactUdf.BatchRunner.Run(raw1, FactIdentities.FactUdfNameEnum.FactInsiderRptcikCustomPrice, args);
+                FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactInsiderRptcikCustomPrice, args);
 
             // #N/A is returned without the caller, so it is not written back to the cell.
             if (commandResultString is ExcelError && (ExcelError)commandResultString == ExcelError.ExcelErrorNA)
