@@ -32,14 +32,13 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
             if (testresult != null) return testresult;
 
             Regex regexSheetName = AddIn.GetRalvoNorApplication().WorkbookNameRegex;
-            var sheetResults = XlCall.Excel(XlCall.xlSheetNm, caller);
-            var tempSheetName = (string)sheetResults;
-            var matches = regexSheetName.Match(tempSheetName);
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+            var matches = regexSheetName.Match(sheetName);
             // Group 1 of the workbook name regex is the id the batch service keys on; with no
             // match it is an empty string.
-            var uuidString = matches.Groups[1].Value;
+            var workbookName = matches.Groups[1].Value;
             object[] functionArgs = { ticker };
-            object returnValue = FactUdf.BatchRunner.Run(uuidString, FactIdentities.FactUdfNameEnum.FactBuyback4QtrShares, functionArgs);
+            object returnValue = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactBuyback4QtrShares, functionArgs);
             // #N/A is passed on with no caller so it is not shaped to the calling range.
             if (returnValue is ExcelError && returnValue.Equals(ExcelError.ExcelErrorNA))
             {

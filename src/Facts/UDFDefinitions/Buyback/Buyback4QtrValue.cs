@@ -32,14 +32,13 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
             if (testresult != null) return testresult;
 
             Regex regexSheetName = AddIn.GetRalvoNorApplication().WorkbookNameRegex;
-            var sheetResults = XlCall.Excel(XlCall.xlSheetNm, caller);
-            var tempSheetName = (string)sheetResults;
-            var matches = regexSheetName.Match(tempSheetName);
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+            var matches = regexSheetName.Match(sheetName);
             // The batch id comes from capture group 1 of the workbook name regex; an unmatched
             // sheet name yields an empty id.
-            var uuidString = matches.Groups[1].Value;
+            var workbookName = matches.Groups[1].Value;
             object[] functionArgs = { ticker };
-            object returnValue = FactUdf.BatchRunner.Run(uuidString, FactIdentities.FactUdfNameEnum.FactBuyback4QtrValue, functionArgs);
+            object returnValue = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactBuyback4QtrValue, functionArgs);
             // Only #N/A skips the caller; other errors and values are shaped to the calling range.
             if (returnValue is ExcelError && returnValue.Equals(ExcelError.ExcelErrorNA))
             {

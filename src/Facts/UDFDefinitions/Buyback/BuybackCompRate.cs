@@ -31,16 +31,15 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
             if (testresult != null) return testresult;
 
             Regex regexSheetName = AddIn.GetRalvoNorApplication().WorkbookNameRegex;
-            var sheetResults = XlCall.Excel(XlCall.xlSheetNm, caller);
-            var tempSheetName = (string)sheetResults;
-            var matches = regexSheetName.Match(tempSheetName);
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+            var matches = regexSheetName.Match(sheetName);
             // The workbook name regex must capture the id in group 1; without a match the value is
             // an empty string, not null.
-            var uuidString = matches.Groups[1].Value;
+            var workbookName = matches.Groups[1].Value;
             object[] functionArgs = { ticker };
             // The enum member must match this class's request type so the batch runner builds the
             // right request.
-            object returnValue = FactUdf.BatchRunner.Run(uuidString, FactIdentities.FactUdfNameEnum.FactBuybackCompRate, functionArgs);
+            object returnValue = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactBuybackCompRate, functionArgs);
             // #N/A is returned without the caller so it is not cast to the caller's shape.
             if (returnValue is ExcelError && returnValue.Equals(ExcelError.ExcelErrorNA))
             {

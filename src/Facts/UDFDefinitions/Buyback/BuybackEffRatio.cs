@@ -31,15 +31,14 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
             if (testresult != null) return testresult;
 
             Regex regexSheetName = AddIn.GetRalvoNorApplication().WorkbookNameRegex;
-            var sheetResults = XlCall.Excel(XlCall.xlSheetNm, caller);
-            var tempSheetName = (string)sheetResults;
-            var matches = regexSheetName.Match(tempSheetName);
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+            var matches = regexSheetName.Match(sheetName);
             // Group 1 of the regex match is the batch id; a sheet name that does not match gives
             // an empty id.
-            var uuidString = matches.Groups[1].Value;
+            var workbookName = matches.Groups[1].Value;
             object[] functionArgs = { ticker };
             // A -9999 result means the ratio is under review and comes back as an ordinary number.
-            object returnValue = FactUdf.BatchRunner.Run(uuidString, FactIdentities.FactUdfNameEnum.FactBuybackEffRatio, functionArgs);
+            object returnValue = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactBuybackEffRatio, functionArgs);
             // Only #N/A bypasses caller-based shaping.
             if (returnValue is ExcelError && returnValue.Equals(ExcelError.ExcelErrorNA))
             {

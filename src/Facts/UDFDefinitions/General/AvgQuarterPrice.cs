@@ -26,19 +26,18 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.General
 				return wizardReturn;
 			}
 
-			var wsName = XlCall.Excel(XlCall.xlSheetNm, caller);
-			var matchedWsName = (string)wsName;
+			var wsName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
 
 			// Group 1 of the workbook-name match keys the per-workbook queue; a sheet name that
 			// fails the match gives an empty key.
-			var udfResultMessage = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(matchedWsName);
+			var workbookNameMatch = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(wsName);
 
 			// Array order is ticker then quarter, matching the FactAvgQuarterPrice constructor.
 			var parameterValues = new object[2];
 			parameterValues[0] = ticker;
 			parameterValues[1] = quarter;
 
-			var result = FactUdf.BatchRunner.Run(udfResultMessage.Groups[1].Value, FactIdentities.FactUdfNameEnum.FactAvgQuarterPrice, parameterValues);
+			var result = FactUdf.BatchRunner.Run(workbookNameMatch.Groups[1].Value, FactIdentities.FactUdfNameEnum.FactAvgQuarterPrice, parameterValues);
 			// Only a still-pending #N/A skips the caller reference; real results and other errors
 			// keep it.
 			if (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA)

@@ -23,16 +23,15 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.General
 				return wizardReturn;
 			}
 
-			var wsName = XlCall.Excel(XlCall.xlSheetNm, caller);
-			var matchedWsName = (string)wsName;
+			var wsName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
 
 			// The first capture group names the workbook whose queue takes this request.
-			var udfResultMessage = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(matchedWsName);
+			var workbookNameMatch = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(wsName);
 
 			var parameterValues = new object[1];
 			parameterValues[0] = ticker;
 
-			var result = FactUdf.BatchRunner.Run(udfResultMessage.Groups[1].Value, FactIdentities.FactUdfNameEnum.FactCompanyName, parameterValues);
+			var result = FactUdf.BatchRunner.Run(workbookNameMatch.Groups[1].Value, FactIdentities.FactUdfNameEnum.FactCompanyName, parameterValues);
 			// #N/A means the answer is still pending, so no caller is passed on.
 			if (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA)
 			{

@@ -27,17 +27,16 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.General
 				return wizardReturn;
 			}
 
-			var wsName = XlCall.Excel(XlCall.xlSheetNm, caller);
-			var matchedWsName = (string)wsName;
+			var wsName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
 
-			var udfResultMessage = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(matchedWsName);
+			var workbookNameMatch = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(wsName);
 
 			// Order is ticker then date, matching the FactCustomClosePrice constructor.
 			var parameterValues = new object[2];
 			parameterValues[0] = ticker;
 			parameterValues[1] = date;
 
-			var result = FactUdf.BatchRunner.Run(udfResultMessage.Groups[1].Value, FactIdentities.FactUdfNameEnum.FactCustomClosePrice, parameterValues);
+			var result = FactUdf.BatchRunner.Run(workbookNameMatch.Groups[1].Value, FactIdentities.FactUdfNameEnum.FactCustomClosePrice, parameterValues);
 			// A pending #N/A is returned without the caller reference; anything else keeps it.
 			if (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA)
 			{

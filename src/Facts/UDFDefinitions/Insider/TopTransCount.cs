@@ -26,12 +26,11 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
 				return wizardReturn;
 			}
 
-			var wsName = XlCall.Excel(XlCall.xlSheetNm, caller);
-			var matchedWsName = (string)wsName;
+			var wsName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
 
 			// Requests are grouped by the workbook part captured in the first group of this match,
 			// so cells from the same workbook share one queue.
-			var udfResultMessage = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(matchedWsName);
+			var workbookNameMatch = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(wsName);
 
 			// Order must match the FactTopTransCount constructor: ticker, screenId, days.
 			var parameterValues = new object[3];
@@ -39,7 +38,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
 			parameterValues[1] = screenId;
 			parameterValues[2] = days;
 
-			var result = FactUdf.BatchRunner.Run(udfResultMessage.Groups[1].Value, FactIdentities.FactUdfNameEnum.FactTopTransCount, parameterValues);
+			var result = FactUdf.BatchRunner.Run(workbookNameMatch.Groups[1].Value, FactIdentities.FactUdfNameEnum.FactTopTransCount, parameterValues);
 			// A pending #N/A is returned without the caller reference; any other result is tied to
 			// the calling cell.
 			if (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA)
