@@ -39,9 +39,9 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.General
 			var _caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
 			// A non-null value replaces the normal result, so the cell shows it without any
 			// request being queued.
-			dynamic _operatorOverride = FactUdf.HandleFunctionWizardAndNoAuthentication(_caller);
-			if (_operatorOverride!=null)
-				return _operatorOverride;
+			dynamic wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(_caller);
+			if (wizardResult!=null)
+				return wizardResult;
 
 			var workbook = (string)XlCall.Excel(XlCall.xlSheetNm, _caller);
 			// Only the first regex group is sent as the workbook name; with no match this is an

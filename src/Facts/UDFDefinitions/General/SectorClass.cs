@@ -29,9 +29,9 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.General
 		{
 			var _caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
 			// A non-null override returns at once and no request is queued.
-			dynamic _operatorOverride = FactUdf.HandleFunctionWizardAndNoAuthentication(_caller);
-			if (_operatorOverride!=null)
-				return _operatorOverride;
+			dynamic wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(_caller);
+			if (wizardResult!=null)
+				return wizardResult;
 
 			var workbook = (string)XlCall.Excel(XlCall.xlSheetNm, _caller);
 			// The first regex group of the sheet name picks the workbook; a failed match gives an

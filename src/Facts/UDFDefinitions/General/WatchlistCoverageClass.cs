@@ -32,9 +32,9 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.General
 		{
 			var _caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
 			// A non-null override is returned as the cell value and skips the service call.
-			dynamic _operatorOverride = FactUdf.HandleFunctionWizardAndNoAuthentication(_caller);
-			if (_operatorOverride!=null)
-				return _operatorOverride;
+			dynamic wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(_caller);
+			if (wizardResult!=null)
+				return wizardResult;
 
 			var workbook = (string)XlCall.Excel(XlCall.xlSheetNm, _caller);
 			// Only group 1 of the regex match is used as the workbook name; no match yields an

@@ -31,9 +31,9 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.General
 		{
 			var _caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
 			// A non-null override is shown in the cell and no request is made.
-			dynamic _operatorOverride = FactUdf.HandleFunctionWizardAndNoAuthentication(_caller);
-			if (_operatorOverride!=null)
-				return _operatorOverride;
+			dynamic wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(_caller);
+			if (wizardResult!=null)
+				return wizardResult;
 
 			var workbook = (string)XlCall.Excel(XlCall.xlSheetNm, _caller);
 			// Group 1 of the regex match names the workbook; a failed match leaves it empty.

@@ -31,9 +31,9 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.General
 		{
 			var _caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
 			// A non-null override is returned at once without queuing a request.
-			dynamic _operatorOverride = FactUdf.HandleFunctionWizardAndNoAuthentication(_caller);
-			if (_operatorOverride!=null)
-				return _operatorOverride;
+			dynamic wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(_caller);
+			if (wizardResult!=null)
+				return wizardResult;
 
 			var workbook = (string)XlCall.Excel(XlCall.xlSheetNm, _caller);
 			// The workbook name is regex group 1 of the sheet name, empty when nothing matches.

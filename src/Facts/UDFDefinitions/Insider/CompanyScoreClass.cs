@@ -33,10 +33,10 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
 
             // A non-null result means the call must stop here, such as while the Function Wizard
             // is open or the user is not signed in.
-            var optionalParameters = FactUdf.HandleFunctionWizardAndNoAuthentication( callerReference );
-            if ( optionalParameters != null )
-            {   // the optionalParameter has some error return it
-                return optionalParameters;
+            var wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication( callerReference );
+            if ( wizardResult != null )
+            {   // the wizardResult has some error return it
+                return wizardResult;
             }
             string sheetName = (string) XlCall.Excel(XlCall.xlSheetNm, callerReference);
             // The workbook name is taken from capture group 1 of the configured regex applied to

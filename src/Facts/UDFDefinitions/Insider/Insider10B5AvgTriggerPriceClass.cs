@@ -35,10 +35,10 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
 
             // A non-null result, such as during the Function Wizard or without authentication, is
             // returned as-is.
-            var optionalParameters = FactUdf.HandleFunctionWizardAndNoAuthentication( callerReference );
-            if ( optionalParameters != null )
-            {   // the optionalParameter has some error return it
-                return optionalParameters;
+            var wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication( callerReference );
+            if ( wizardResult != null )
+            {   // the wizardResult has some error return it
+                return wizardResult;
             }
             string sheetName = (string) XlCall.Excel(XlCall.xlSheetNm, callerReference);
             // Group 1 of the workbook regex applied to the sheet name; empty when the regex does

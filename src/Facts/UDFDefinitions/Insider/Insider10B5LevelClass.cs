@@ -31,10 +31,10 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
 
             // A non-null value, such as the Function Wizard being active or no authentication,
             // ends the call immediately.
-            var optionalParameters = FactUdf.HandleFunctionWizardAndNoAuthentication( callerReference );
-            if ( optionalParameters != null )
-            {   // the optionalParameter has some error return it
-                return optionalParameters;
+            var wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication( callerReference );
+            if ( wizardResult != null )
+            {   // the wizardResult has some error return it
+                return wizardResult;
             }
             string sheetName = (string) XlCall.Excel(XlCall.xlSheetNm, callerReference);
             // Workbook name is capture group 1 of the regex over the sheet name, or empty if it

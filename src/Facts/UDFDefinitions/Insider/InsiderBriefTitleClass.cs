@@ -33,10 +33,10 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
 
             // A non-null return, such as during the Function Wizard or without authentication,
             // short-circuits the call.
-            var optionalParameters = FactUdf.HandleFunctionWizardAndNoAuthentication( callerReference );
-            if ( optionalParameters != null )
-            {   // the optionalParameter has some error return it
-                return optionalParameters;
+            var wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication( callerReference );
+            if ( wizardResult != null )
+            {   // the wizardResult has some error return it
+                return wizardResult;
             }
             string sheetName = (string) XlCall.Excel(XlCall.xlSheetNm, callerReference);
             // Capture group 1 of the workbook regex over the sheet name; empty when there is no
