@@ -46,8 +46,8 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
 
 			// The sheet name of the caller is read only to pull the workbook key out through the
 			// regex's first group.
-			var workbookNameForCaller = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
-			var workbookNameMatch = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbookNameForCaller);
+			var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+			var workbookNameMatch = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName);
 			// If the regex does not match, group 1 is empty and the key is an empty string.
 			var workbookKey = workbookNameMatch.Groups[1].Value;
 

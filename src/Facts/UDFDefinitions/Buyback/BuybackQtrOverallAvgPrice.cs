@@ -44,8 +44,8 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
 
 			// Only the sheet name of the caller is used, and only to build the workbook key
 			// through the regex.
-			var workbookNameForCaller = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
-			var workbookNameMatch = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbookNameForCaller);
+			var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+			var workbookNameMatch = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName);
 			// A failed match leaves the key as an empty string rather than throwing.
 			var workbookKey = workbookNameMatch.Groups[1].Value;
 

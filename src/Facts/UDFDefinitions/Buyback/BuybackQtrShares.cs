@@ -44,8 +44,8 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
 			    if (hwReturn != null)
 				    return hwReturn;
 			
-    			var workbookNameForCaller = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
-			    var workbookNameMatch = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbookNameForCaller);
+    			var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+			    var workbookNameMatch = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName);
     			    // Group 1 of the match is the batch key; with no match it is an empty string.
     			    var workbookKey = workbookNameMatch.Groups[1].Value;
 

@@ -38,15 +38,15 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
             }
 
             // Normal UDF execution
-            var workbookName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
             // Groups[1] is the workbook part that the regex captures; on no match it is an empty
             // string rather than null.
-            var udfWorkbookMatch = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbookName).Groups[1].Value;
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
             var args = new object[] { ticker, quarter };
 
             // Arguments go in the same order as the request constructor takes them after the
             // request id: ticker, then quarter.
-            var returnResult = FactUdf.BatchRunner.Run(udfWorkbookMatch, FactIdentities.FactUdfNameEnum.FactBuybackQtrValue, args);
+            var returnResult = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactBuybackQtrValue, args);
             if (returnResult is ExcelError && (ExcelError)returnResult == ExcelError.ExcelErrorNA)
             {
                 // #N/A is passed on without the caller cell, unlike every other result.

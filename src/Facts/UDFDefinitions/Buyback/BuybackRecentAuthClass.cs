@@ -37,14 +37,14 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
             }
 
             // Normal UDF execution
-            var workbookName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
             // Batches are keyed by the captured workbook part of the sheet name; an unmatched name
             // gives an empty key.
-            var udfWorkbookMatch = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbookName).Groups[1].Value;
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
             // Order must match the constructor after the request id: ticker, then days.
             var args = new object[] { ticker, days };
 
-            var returnResult = FactUdf.BatchRunner.Run(udfWorkbookMatch, FactIdentities.FactUdfNameEnum.FactBuybackRecentAuth, args);
+            var returnResult = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactBuybackRecentAuth, args);
             if (returnResult is ExcelError && (ExcelError)returnResult == ExcelError.ExcelErrorNA)
             {
                 // #N/A skips the caller reference; any other result is returned with the calling

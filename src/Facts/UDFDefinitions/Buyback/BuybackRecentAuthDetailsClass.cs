@@ -36,14 +36,14 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
             }
 
             // Normal UDF execution
-            var workbookName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
             // Only capture group 1 is used as the batch key; an unmatched name gives an empty key.
-            var udfWorkbookMatch = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbookName).Groups[1].Value;
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
             // Must line up with the constructor parameters after the request id: ticker, then
             // days.
             var args = new object[] { ticker, days };
 
-            var returnResult = FactUdf.BatchRunner.Run(udfWorkbookMatch, FactIdentities.FactUdfNameEnum.FactBuybackRecentAuthDetails, args);
+            var returnResult = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactBuybackRecentAuthDetails, args);
             if (returnResult is ExcelError && (ExcelError)returnResult == ExcelError.ExcelErrorNA)
             {
                 // #N/A is returned without the caller cell, unlike the normal path.

@@ -36,14 +36,14 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
             }
 
             // Normal UDF execution
-            var workbookName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
             // The workbook part captured by the regex selects the batch; an unmatched name gives
             // an empty string.
-            var udfWorkbookMatch = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbookName).Groups[1].Value;
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
             // Order matters: ticker, then days, matching the request constructor.
             var args = new object[] { ticker, days };
 
-            var returnResult = FactUdf.BatchRunner.Run(udfWorkbookMatch, FactIdentities.FactUdfNameEnum.FactBuybackRecentAuthType, args);
+            var returnResult = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactBuybackRecentAuthType, args);
             if (returnResult is ExcelError && (ExcelError)returnResult == ExcelError.ExcelErrorNA)
             {
                 // #N/A goes back without the caller cell; other results keep it.

@@ -22,14 +22,14 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Fund
 			if (wizardAndNoAuth != null) {
 				return wizardAndNoAuth;
 			}
-			string text = (string)XlCall.Excel(XlCall.xlSheetNm, callerReference);
+			string sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, callerReference);
 			// Only the first capture group of the sheet name is passed on; if the regex does not
 			// match, this is an empty string.
-			string capture = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(text).Groups[1].Value;
+			string workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 			// Argument order must match the request constructor: ticker, fund ID, quarter, holding
 			// type.
 			object[] optionalArgs = { ticker, rptcik, quarter, classtype };
-			object obj = FactUdf.BatchRunner.Run(capture, FactIdentities.FactUdfNameEnum.FactFundSharesChg, optionalArgs);
+			object obj = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactFundSharesChg, optionalArgs);
 			// A #N/A result is returned without the caller reference, so nothing is written back
 			// to the cell for it.
 			if (obj is ExcelError && (ExcelError)obj == ExcelError.ExcelErrorNA) {

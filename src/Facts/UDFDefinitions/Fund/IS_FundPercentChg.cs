@@ -42,18 +42,18 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Fund
 
             // The sheet name of the caller carries the workbook name that the regex below splits
             // apart.
-            var workbookName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
             // Group 1 of the application's workbook regex is taken as the domain; if the name does
             // not match, this is an empty string.
-            var workbookDomainName =
-                AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbookName).Groups[1].Value;
+            var workbookName =
+                AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 
             // Order must match the parameter order of the FactFundPercentChg constructor after
             // requestId.
             var paramValues = new object[] { ticker, rptcik, quarter, classtype};
 
             var returnValue =
-                FactUdf.BatchRunner.Run(workbookDomainName, FactUdfNameEnum.FactFundPercentChg, paramValues);
+                FactUdf.BatchRunner.Run(workbookName, FactUdfNameEnum.FactFundPercentChg, paramValues);
 
             // #N/A is returned without the caller, so it is not tied to the cell the way other
             // results are.

@@ -38,16 +38,16 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Fund
             }
 
             // The caller's sheet name is parsed for the workbook domain sent with the batch.
-            var workbookName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
-            var workbookDomainName =
-                AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbookName).Groups[1].Value;
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+            var workbookName =
+                AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 
             // Order must match the FactFundPercentOwnedByType constructor arguments after
             // requestId: ticker, quarter, fundtype, classtype.
             var paramValues = new object[] { ticker, quarter, fundtype, classtype};
 
             var returnValue =
-                FactUdf.BatchRunner.Run(workbookDomainName, FactUdfNameEnum.FactFundPercentOwnedByType, paramValues);
+                FactUdf.BatchRunner.Run(workbookName, FactUdfNameEnum.FactFundPercentOwnedByType, paramValues);
 
             // #N/A is passed back without the caller reference; every other result is handed over
             // together with the calling cell.

@@ -41,15 +41,15 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Fund
 
             // The workbook name is read from the caller's sheet name and reduced to its domain by
             // the regex.
-            var workbookName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
-            var workbookDomainName =
-                AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbookName).Groups[1].Value;
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+            var workbookName =
+                AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 
             // Same argument order as the FactFundPort constructor after requestId.
             var paramValues = new object[] { ticker, rptcik, quarter, classtype};
 
             var returnValue =
-                FactUdf.BatchRunner.Run(workbookDomainName, FactUdfNameEnum.FactFundPort, paramValues);
+                FactUdf.BatchRunner.Run(workbookName, FactUdfNameEnum.FactFundPort, paramValues);
 
             // #N/A skips the caller-aware return path.
             if (returnValue is ExcelError && ((ExcelError)returnValue).Equals(ExcelError.ExcelErrorNA)) 

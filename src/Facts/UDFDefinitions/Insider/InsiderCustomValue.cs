@@ -63,10 +63,10 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
             // the wizard is open or the user is not signed in.
             if (obj != null)
                 return obj;
-            var s = (string)XlCall.Excel(XlCall.xlSheetNm, callerInfo);
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, callerInfo);
             // Group 1 of the workbook-name pattern, matched against the sheet name, is the key the
             // batch runner groups requests by; with no match it becomes an empty string.
-            var group = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(s).Groups[1];
+            var group = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1];
             // Order must match the FactInsiderCustomValue constructor after requestId: ticker,
             // types, tenb5, insider types, non-discretionary, start, end.
             var args = new object[] { ticker, types, tenb5, insiderTypes, nonDiscretionary, startDate, endDate };

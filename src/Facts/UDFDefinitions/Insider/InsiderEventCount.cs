@@ -44,10 +44,10 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
             // queued.
             if (obj != null)
                 return obj;
-            var s = (string)XlCall.Excel(XlCall.xlSheetNm, callerInfo);
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, callerInfo);
             // Group 1 of the workbook-name match on the sheet name selects the batch; no match
             // gives an empty key.
-            var group = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(s).Groups[1];
+            var group = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1];
             // Order must match the FactInsiderEventCount constructor after requestId: ticker,
             // event codes, days.
             var args = new object[] { ticker, evcodes, days };

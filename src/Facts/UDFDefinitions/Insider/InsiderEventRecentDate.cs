@@ -47,10 +47,10 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
             // The wizard/authentication check's result is returned as-is so no request is batched.
             if (obj != null)
                 return obj;
-            var s = (string)XlCall.Excel(XlCall.xlSheetNm, callerInfo);
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, callerInfo);
             // Group 1 of the workbook-name match on the sheet name is the batch key; no match
             // yields an empty key.
-            var group = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(s).Groups[1];
+            var group = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1];
             // Order must match the FactInsiderEventRecentDate constructor after requestId: ticker,
             // event codes, days, order.
             var args = new object[] { ticker, evcodes, days, order };
