@@ -28,14 +28,14 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Fund
 			string workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 			// Argument order must match the request constructor: ticker, fund ID, quarter, holding
 			// type.
-			object[] optionalArgs = { ticker, rptcik, quarter, classtype };
-			object obj = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactFundShares, optionalArgs);
+			object[] args = { ticker, rptcik, quarter, classtype };
+			object result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactFundShares, args);
 			// A #N/A result is returned without the caller reference, so nothing is written back
 			// to the cell for it.
-			if (obj is ExcelError && (ExcelError)obj == ExcelError.ExcelErrorNA) {
-				return FactUdf.ReturnHelper(obj);
+			if (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA) {
+				return FactUdf.ReturnHelper(result);
 			}
-			return FactUdf.ReturnHelper(obj, callerReference);
+			return FactUdf.ReturnHelper(result, callerReference);
 		}
 	}
 }

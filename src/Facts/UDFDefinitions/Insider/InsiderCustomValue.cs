@@ -57,12 +57,12 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
             // The calling cell is needed twice: the function-wizard/authentication check and,
             // later, the return helper, which is given the cell only for non-#N/A results.
             var callerInfo = XlCall.Excel(XlCall.xlfCaller, Array.Empty<object>()) as ExcelReference;
-            dynamic obj = FactUdf.HandleFunctionWizardAndNoAuthentication(callerInfo);
+            dynamic wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(callerInfo);
 
             // A non-null value from the check is returned as-is, so no request is batched while
             // the wizard is open or the user is not signed in.
-            if (obj != null)
-                return obj;
+            if (wizardResult != null)
+                return wizardResult;
             var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, callerInfo);
             // Group 1 of the workbook-name pattern, matched against the sheet name, is the key the
             // batch runner groups requests by; with no match it becomes an empty string.

@@ -38,12 +38,12 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
             // The caller cell feeds both the wizard/authentication check and the final return
             // helper.
             var callerInfo = XlCall.Excel(XlCall.xlfCaller, Array.Empty<object>()) as ExcelReference;
-            dynamic obj = FactUdf.HandleFunctionWizardAndNoAuthentication(callerInfo);
+            dynamic wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(callerInfo);
 
             // A non-null result from the check short-circuits the call before any request is
             // queued.
-            if (obj != null)
-                return obj;
+            if (wizardResult != null)
+                return wizardResult;
             var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, callerInfo);
             // Group 1 of the workbook-name match on the sheet name selects the batch; no match
             // gives an empty key.

@@ -42,11 +42,11 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
         {
             // The caller cell is reused by the return helper for non-#N/A results.
             var callerInfo = XlCall.Excel(XlCall.xlfCaller, Array.Empty<object>()) as ExcelReference;
-            dynamic obj = FactUdf.HandleFunctionWizardAndNoAuthentication(callerInfo);
+            dynamic wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(callerInfo);
 
             // The wizard/authentication check's result is returned as-is so no request is batched.
-            if (obj != null)
-                return obj;
+            if (wizardResult != null)
+                return wizardResult;
             var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, callerInfo);
             // Group 1 of the workbook-name match on the sheet name is the batch key; no match
             // yields an empty key.

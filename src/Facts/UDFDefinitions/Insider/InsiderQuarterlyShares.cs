@@ -84,18 +84,18 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
 
             // The runner batches this request with others for the same key and may hand back an
             // ExcelError instead of a result string.
-            var commandResultString =
+            var result =
                 FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactInsiderQuarterlyShares, args);
 
             // #N/A is returned without the caller, so it is not written back to the cell.
-            if (commandResultString is ExcelError && (ExcelError)commandResultString == ExcelError.ExcelErrorNA)
+            if (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA)
             {
-                return FactUdf.ReturnHelper(commandResultString);
+                return FactUdf.ReturnHelper(result);
             }
 
             // Any other result is passed with the caller so it can be written back to the calling
             // cell.
-            return FactUdf.ReturnHelper(commandResultString, caller);
+            return FactUdf.ReturnHelper(result, caller);
         }
     }
 

@@ -98,18 +98,18 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
 
             // The runner batches this request under the workbook key and may return an ExcelError
             // instead of a result string.
-            var commandResultString =
+            var result =
                 FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactInsiderRptcikCustomPrice, args);
 
             // #N/A is returned without the caller, so it is not written back to the cell.
-            if (commandResultString is ExcelError && (ExcelError)commandResultString == ExcelError.ExcelErrorNA)
+            if (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA)
             {
-                return FactUdf.ReturnHelper(commandResultString);
+                return FactUdf.ReturnHelper(result);
             }
 
             // Any other result is passed with the caller so it can be written back to the calling
             // cell.
-            return FactUdf.ReturnHelper(commandResultString, caller);
+            return FactUdf.ReturnHelper(result, caller);
         }
     }
 
