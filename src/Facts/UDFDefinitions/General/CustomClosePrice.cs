@@ -61,7 +61,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.General
 		public string Ticker { get; set; }
 
 		[JsonProperty("date")]
-		[DefaultValue((string)null)]
+		[DefaultValue(null)]
 		public DateTime? Date { get; set; }
 
 		public FactCustomClosePrice(string requestId, string ticker, object date)

@@ -120,7 +120,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
             NonDiscretionary = nonDiscretionary;
             // Excel passes a blank cell as ExcelEmpty and a left-out argument as ExcelMissing;
             // both, like null, become a null StartDate so no start date is set.
-            if (startDate == null || startDate == (object)ExcelEmpty.Value || startDate == (object)ExcelMissing.Value)
+            if (startDate == null || startDate == ExcelEmpty.Value || startDate == ExcelMissing.Value)
             {
                 StartDate = null;
             }
@@ -132,7 +132,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
             }
             // Same rule as the start date: null, a blank cell or an omitted argument all give a
             // null EndDate.
-            if (endDate == null || endDate == (object)ExcelEmpty.Value || endDate == (object)ExcelMissing.Value)
+            if (endDate == null || endDate == ExcelEmpty.Value || endDate == ExcelMissing.Value)
             {
                 EndDate = null;
             }

@@ -118,7 +118,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
             NonDiscretionary = nonDiscretionary;
             // A blank cell (ExcelEmpty), an omitted argument (ExcelMissing) or null all leave
             // StartDate null, so no start date is set.
-            if (startDate == null || startDate == (object)ExcelEmpty.Value || startDate == (object)ExcelMissing.Value)
+            if (startDate == null || startDate == ExcelEmpty.Value || startDate == ExcelMissing.Value)
             {
                 StartDate = null;
             }
@@ -130,7 +130,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Insider
             }
             // An empty, missing or null end date gives a null EndDate, following the same rule as
             // the start date.
-            if (endDate == null || endDate == (object)ExcelEmpty.Value || endDate == (object)ExcelMissing.Value)
+            if (endDate == null || endDate == ExcelEmpty.Value || endDate == ExcelMissing.Value)
             {
                 EndDate = null;
             }
