@@ -40,8 +40,8 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
             {
                 // The workbook id is the first regex group of the sheet name; an unmatched name
                 // gives an empty id, not an exception.
-                var instanceName = (String)XlCall.Excel(XlCall.xlSheetNm, reference);
-                var workbookId = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(instanceName).Groups[1].Value;
+                var sheetName = (String)XlCall.Excel(XlCall.xlSheetNm, reference);
+                var workbookId = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
                 var arguments = new object[] { ticker };
 
                 var batchRunResult = FactUdf.BatchRunner.Run(workbookId, FactIdentities.FactUdfNameEnum.FactBuybackLastShares, arguments);

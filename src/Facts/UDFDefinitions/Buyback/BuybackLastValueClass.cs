@@ -38,8 +38,8 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
             {
                 // Sheet name taken from the caller reference; requires a cell caller, since the
                 // cast assumes xlfCaller returned an ExcelReference.
-                var instanceName = (String)XlCall.Excel(XlCall.xlSheetNm, reference);
-                var workbookId = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(instanceName).Groups[1].Value;
+                var sheetName = (String)XlCall.Excel(XlCall.xlSheetNm, reference);
+                var workbookId = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
                 var arguments = new object[] { ticker };
 
                 var batchRunResult = FactUdf.BatchRunner.Run(workbookId, FactIdentities.FactUdfNameEnum.FactBuybackLastValue, arguments);

@@ -36,10 +36,10 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
             }
             else
             {
-                var instanceName = (String)XlCall.Excel(XlCall.xlSheetNm, reference);
+                var sheetName = (String)XlCall.Excel(XlCall.xlSheetNm, reference);
                 // Groups[1] of the workbook-name regex is the id; batches are grouped per workbook
                 // by this value.
-                var workbookId = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(instanceName).Groups[1].Value;
+                var workbookId = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
                 var arguments = new object[] { ticker };
 
                 var batchRunResult = FactUdf.BatchRunner.Run(workbookId, FactIdentities.FactUdfNameEnum.FactBuybackOverallAvgPrice, arguments);

@@ -36,9 +36,9 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Buyback
             }
             else
             {
-                var instanceName = (String)XlCall.Excel(XlCall.xlSheetNm, reference);
+                var sheetName = (String)XlCall.Excel(XlCall.xlSheetNm, reference);
                 // An unmatched sheet name yields an empty workbook id rather than failing here.
-                var workbookId = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(instanceName).Groups[1].Value;
+                var workbookId = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
                 var arguments = new object[] { ticker };
 
                 var batchRunResult = FactUdf.BatchRunner.Run(workbookId, FactIdentities.FactUdfNameEnum.FactBuybackOverallReturn, arguments);
