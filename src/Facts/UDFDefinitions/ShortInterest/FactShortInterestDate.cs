@@ -37,15 +37,12 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.ShortInterest
 			// Group 1 of the regex takes the book name from the "[Book]Sheet" text, so calls are
 			// batched per workbook.
 			var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbook).Groups[1].Value;
-			//Load Parameters
 			var parameters = new object[] {
                                                 ticker, 
                                                 date
 			};
 
-			//Run Function
 			var result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactShortInterestDate, parameters);
-			//Return Result
 			if (result is ExcelError ee)
 			{
 				// #N/A is returned without the caller, so it is not tied to this cell.

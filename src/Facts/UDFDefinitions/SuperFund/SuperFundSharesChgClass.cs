@@ -8,9 +8,6 @@ using System.ComponentModel;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
 {
-	/* ------------------------------------------------------------------
-		FactSuperFundSharesChg
-	------------------------------------------------------------------ */
 	public static class SuperFundSharesChgClass
 	{
 		/// <summary>
@@ -68,9 +65,6 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
 		}
 	}
 
-	/* ------------------------------------------------------------------
-		FactSuperFundSharesChg Request Object
-	------------------------------------------------------------------ */
 	public class FactSuperFundSharesChg: FactRequest
 	{
 		/// <summary>

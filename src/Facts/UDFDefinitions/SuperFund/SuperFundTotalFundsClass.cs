@@ -8,9 +8,6 @@ using System.ComponentModel;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
 {
-	/* ------------------------------------------------------------------
-		FactSuperFundTotalFunds
-	------------------------------------------------------------------ */
 	public static class SuperFundTotalFundsClass
 	{
 		/// <summary>
@@ -55,9 +52,6 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
 		}
 	}
 
-	/* ------------------------------------------------------------------
-		FactSuperFundTotalFunds Request Object
-	------------------------------------------------------------------ */
 	public class FactSuperFundTotalFunds: FactRequest
 	{
 		/// <summary>

@@ -8,9 +8,6 @@ using System.ComponentModel;
 
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
 {
-	/* ------------------------------------------------------------------
-		FactSuperFundValue
-	------------------------------------------------------------------ */
 	public static class SuperFundValueClass
 	{
 		/// <summary>
@@ -64,9 +61,6 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
 		}
 	}
 
-	/* ------------------------------------------------------------------
-		FactSuperFundValue Request Object
-	------------------------------------------------------------------ */
 	public class FactSuperFundValue: FactRequest
 	{
 		[JsonProperty("factId", Required=Required.Always)]

@@ -10,12 +10,10 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions._13FScreen
 {
     using static FactUdf;
 
-    //Class
     [Log]
     public static class _13FScreenOutClass
     {
 
-        //Function
         [ExcelFunctionDoc(
                 Name = "IS_13FScreenOut",
                 Category = "Verity 13F Screen",

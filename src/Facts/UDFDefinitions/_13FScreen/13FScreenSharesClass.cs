@@ -10,12 +10,10 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions._13FScreen
 {
     using static FactUdf;
 
-    //Class
     [Log]
     public static class _13FScreenSharesClass
     {
 
-        //Function
         [ExcelFunctionDoc(
                 Name = "IS_13FScreenShares",
                 Category = "Verity 13F Screen",
