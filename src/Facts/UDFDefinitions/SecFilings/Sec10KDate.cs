@@ -1,12 +1,9 @@
-#pragma warning disable 108 // new keyword hiding
-
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SecFilings
 {
     using System;
     using ExcelDna.Documentation;
     using ExcelDna.Integration;
     using Newtonsoft.Json;
-#pragma warning restore 108
     /// <summary>
     /// Excel function that returns the annual filing date for a ticker and year.
     /// </summary>

@@ -1,5 +1,3 @@
-#pragma warning disable 108 // new keyword hiding
-
 namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.ShortInterest
 {
     using System;
@@ -7,7 +5,6 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.ShortInterest
     using ExcelDna.Documentation;
     using ExcelDna.Integration;
     using Newtonsoft.Json;
-#pragma warning restore 108
     /// <summary>
     /// Excel function that returns short interest as a percent of shares outstanding, at a given
     /// date or the latest.
