@@ -54,7 +54,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
 
             // An #N/A from the runner is returned without the caller reference, so it is not tied
             // to the calling cell.
-            if (run is ExcelError error && (ExcelError)error == ExcelError.ExcelErrorNA)
+            if (run is ExcelError error && error == ExcelError.ExcelErrorNA)
             {
                 return FactUdf.ReturnHelper(run);
             }

@@ -57,7 +57,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
                 parameters);
 
             // #N/A is handed back without the caller reference, unlike every other result.
-            if (run is ExcelError error && (ExcelError)error == ExcelError.ExcelErrorNA)
+            if (run is ExcelError error && error == ExcelError.ExcelErrorNA)
             {
                 return FactUdf.ReturnHelper(run);
             }

@@ -58,7 +58,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
 
             // #N/A skips the caller overload of ReturnHelper; every other result passes the
             // caller.
-            if (run is ExcelError error && (ExcelError)error == ExcelError.ExcelErrorNA)
+            if (run is ExcelError error && error == ExcelError.ExcelErrorNA)
             {
                 return FactUdf.ReturnHelper(run);
             }

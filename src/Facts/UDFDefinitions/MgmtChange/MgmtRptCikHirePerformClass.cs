@@ -60,7 +60,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
 
             // #N/A is returned without the caller reference; all other results are tied to the
             // calling cell.
-            if (run is ExcelError error && (ExcelError)error == ExcelError.ExcelErrorNA)
+            if (run is ExcelError error && error == ExcelError.ExcelErrorNA)
             {
                 return FactUdf.ReturnHelper(run);
             }
