@@ -41,12 +41,9 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             var result = FactUdf.BatchRunner.Run(fileName, FactIdentities.FactUdfNameEnum.FactMgmtActiveDirectors, args);
             // A #N/A result is passed on without the caller reference. Every other result keeps
             // the calling cell.
-            object returnValue =
-                (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA)
+            return (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA)
                     ? FactUdf.ReturnHelper(result, null)
                     : FactUdf.ReturnHelper(result, caller);
-
-            return returnValue;
         }
     }
 

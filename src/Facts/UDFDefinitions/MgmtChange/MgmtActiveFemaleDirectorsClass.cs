@@ -42,12 +42,9 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             var result = FactUdf.BatchRunner.Run(fileName, FactIdentities.FactUdfNameEnum.FactMgmtActiveFemaleDirectors, args);
             // The caller is dropped only for ExcelErrorNA. Other errors and values go through
             // ReturnHelper with the cell reference.
-            object returnValue =
-                (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA)
+            return (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA)
                     ? FactUdf.ReturnHelper(result, null)
                     : FactUdf.ReturnHelper(result, caller);
-
-            return returnValue;
         }
     }
 

@@ -44,12 +44,9 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             var result = FactUdf.BatchRunner.Run(fileName, FactIdentities.FactUdfNameEnum.FactMgmtAvgDirectorAge, args);
             // #N/A is returned without the caller reference. Any other result is tied to the
             // calling cell.
-            object returnValue =
-                (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA)
+            return (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA)
                     ? FactUdf.ReturnHelper(result, null)
                     : FactUdf.ReturnHelper(result, caller);
-
-            return returnValue;
         }
     }
 

@@ -44,12 +44,9 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             var result = FactUdf.BatchRunner.Run(fileName, FactIdentities.FactUdfNameEnum.FactMgmtAvgDirectorTenure, args);
             // Only ExcelErrorNA is returned with a null caller. Every other outcome keeps the
             // caller reference.
-            object returnValue =
-                (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA)
+            return (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA)
                     ? FactUdf.ReturnHelper(result, null)
                     : FactUdf.ReturnHelper(result, caller);
-
-            return returnValue;
         }
     }
 

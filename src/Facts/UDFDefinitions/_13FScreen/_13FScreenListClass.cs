@@ -52,8 +52,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions._13FScreen
 
             // Resizing is done last, on the caller-shaped result, so the formula covers the whole
             // returned array.
-            var resizedResults = RalvoNor.Addin.Excel.Facts.ArrayResizer.ArrayResizer.Resize(temp);
-            return resizedResults;
+            return RalvoNor.Addin.Excel.Facts.ArrayResizer.ArrayResizer.Resize(temp);
         }
     }
 }
