@@ -23,7 +23,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.ShortInterest
             IsMacroType = true)]
         [ValidateParameters]
         [UpdateExcelDateParameters]
-        public static object ShortInterest(
+        public static object ShortInterestDaysToCover(
             [ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")] string ticker,
             [ExcelArgument(Description = "Enter \"YYYY-MM-DD\" or reference a cell with a date - the formula will reference this date.")]
             [OptionalFactParameter]
