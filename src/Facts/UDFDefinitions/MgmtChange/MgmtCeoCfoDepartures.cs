@@ -45,13 +45,13 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             string days
         )
         {
-            var XlArg = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
-            var workbookNameObj = FactUdf.HandleFunctionWizardAndNoAuthentication(XlArg);
+            var caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
+            var wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
             // A non-null result from the wizard or authentication check is returned as is, so no
             // request is queued.
-            if (workbookNameObj != null) return workbookNameObj;
+            if (wizardResult != null) return wizardResult;
 
-            var workbookNameExcel = (string)XlCall.Excel(XlCall.xlSheetNm, XlArg);//Creates "WorkbookName.XLSX]SheetName"
+            var workbookNameExcel = (string)XlCall.Excel(XlCall.xlSheetNm, caller);//Creates "WorkbookName.XLSX]SheetName"
             // Group 1 of the regex holds the workbook part of "Book.xlsx]Sheet". If the regex does
             // not match, this yields an empty string rather than null.
             var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbookNameExcel).Groups[1].Value;
@@ -59,12 +59,12 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             // Keep the same order as the request constructor's parameters after requestId: ticker,
             // ceoOrCfo, interim, days.
             var values = new object[] { ticker, ceoOrCfo, interim, days };
-            var o = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoDepartures, values);
+            var result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoDepartures, values);
 
             // #N/A goes back without the caller reference, while every other result is tied to the
             // calling cell.
-            if (o is ExcelError && (ExcelError)o == ExcelError.ExcelErrorNA) return FactUdf.ReturnHelper(o, null);
-            return FactUdf.ReturnHelper(o, XlArg);
+            if (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA) return FactUdf.ReturnHelper(result, null);
+            return FactUdf.ReturnHelper(result, caller);
         }
     }
 

@@ -41,25 +41,25 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             string days
         )
         {
-            var XlArg = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
-            var workbookNameObj = FactUdf.HandleFunctionWizardAndNoAuthentication(XlArg);
+            var caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
+            var wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
             // A non-null result from the wizard or authentication check short-circuits the call,
             // so nothing is batched.
-            if (workbookNameObj != null) return workbookNameObj;
+            if (wizardResult != null) return wizardResult;
 
-            var workbookNameExcel = (string)XlCall.Excel(XlCall.xlSheetNm, XlArg);//Creates "WorkbookName.XLSX]SheetName"
+            var workbookNameExcel = (string)XlCall.Excel(XlCall.xlSheetNm, caller);//Creates "WorkbookName.XLSX]SheetName"
             // Group 1 of the regex holds the workbook part of "Book.xlsx]Sheet". If the regex does
             // not match, this yields an empty string.
             var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbookNameExcel).Groups[1].Value;
 
             // These values are in constructor order after requestId: ticker, ceoOrCfo, days.
             var values = new object[] { ticker, ceoOrCfo,  days };
-            var o = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoHireEffDate, values);
+            var result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoHireEffDate, values);
 
             // #N/A is returned with a null caller, while all other results keep the calling cell's
             // reference.
-            if (o is ExcelError && (ExcelError)o == ExcelError.ExcelErrorNA) return FactUdf.ReturnHelper(o, null);
-            return FactUdf.ReturnHelper(o, XlArg);
+            if (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA) return FactUdf.ReturnHelper(result, null);
+            return FactUdf.ReturnHelper(result, caller);
         }
     }
 
