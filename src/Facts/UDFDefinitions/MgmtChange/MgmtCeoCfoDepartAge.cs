@@ -44,11 +44,11 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
                 string sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, xlRef);
                 // Only the first regex group of the sheet name is passed on; a sheet name that
                 // does not match gives an empty string here.
-                var sheetNameCorrect = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
+                var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
                 object[] funcParam = new object[] { ticker, ceoOrCfo, days };
                 // The argument order ticker, position, days must match the constructor of the
                 // request class named by this enum value.
-                var response = FactUdf.BatchRunner.Run(sheetNameCorrect, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoDepartAge, funcParam);
+                var response = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoDepartAge, funcParam);
                 // #N/A goes back without the caller reference, unlike every other response.
                 if (response is ExcelError && (ExcelError)response == ExcelError.ExcelErrorNA) ret = FactUdf.ReturnHelper(response);
                 else ret = FactUdf.ReturnHelper(response, xlRef);

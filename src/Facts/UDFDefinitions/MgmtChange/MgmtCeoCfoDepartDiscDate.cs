@@ -44,11 +44,11 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
                 string sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, xlRef);
                 // The regex's first group picks the part of the sheet name used to group the
                 // batch; a name with no match yields an empty string.
-                var sheetNameCorrect = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
+                var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
                 object[] funcParam = new object[] { ticker, ceoOrCfo, days };
                 // funcParam is positional and must line up with the constructor of
                 // FactMgmtCeoCfoDepartDiscDate.
-                var response = FactUdf.BatchRunner.Run(sheetNameCorrect, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoDepartDiscDate, funcParam);
+                var response = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoDepartDiscDate, funcParam);
                 // Only #N/A skips the caller reference; other errors and values go through the
                 // overload that takes xlRef.
                 if (response is ExcelError && (ExcelError)response == ExcelError.ExcelErrorNA) ret = FactUdf.ReturnHelper(response);

@@ -44,11 +44,11 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
                 string sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, xlRef);
                 // Group 1 of the workbook name regex selects the batch key; without a match it is
                 // an empty string.
-                var sheetNameCorrect = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
+                var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
                 object[] funcParam = new object[] { ticker, ceoOrCfo, days };
                 // The parameter array is positional and must match the order of the
                 // FactMgmtCeoCfoDepartEffDate constructor.
-                var response = FactUdf.BatchRunner.Run(sheetNameCorrect, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoDepartEffDate, funcParam);
+                var response = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoDepartEffDate, funcParam);
                 // #N/A is returned without the caller reference; every other response is tied to
                 // xlRef.
                 if (response is ExcelError && (ExcelError)response == ExcelError.ExcelErrorNA) ret = FactUdf.ReturnHelper(response);

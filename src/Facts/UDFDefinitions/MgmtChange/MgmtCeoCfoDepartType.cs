@@ -44,11 +44,11 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
                 string sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, xlRef);
                 // Only the first captured group of the sheet name keys the batch; an unmatched
                 // name gives an empty string.
-                var sheetNameCorrect = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
+                var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
                 object[] funcParam = new object[] { ticker, ceoOrCfo, days };
                 // ticker, ceoOrCfo and days are passed by position and must follow the
                 // FactMgmtCeoCfoDepartType constructor order.
-                var response = FactUdf.BatchRunner.Run(sheetNameCorrect, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoDepartType, funcParam);
+                var response = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoDepartType, funcParam);
                 // #N/A uses the ReturnHelper overload without the cell reference, and all other
                 // results use the one with xlRef.
                 if (response is ExcelError && (ExcelError)response == ExcelError.ExcelErrorNA) ret = FactUdf.ReturnHelper(response);

@@ -40,10 +40,10 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             // authenticated, so the fact service is never reached.
             if (dealWithWizard != null)
                 return dealWithWizard;
-            string activeWorkbook = (String)XlCall.Excel(XlCall.xlSheetNm, caller);
+            string sheetName = (String)XlCall.Excel(XlCall.xlSheetNm, caller);
             // Only the first capture group of the workbook-name regex is used as the batch key; a
             // name that does not match gives an empty key.
-            string gwbName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(activeWorkbook).Groups[1].Value;
+            string workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 
             // Argument order must match the constructor of FactMgmtCeoCfoHirePerform: ticker,
             // position, days.
@@ -51,7 +51,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             args[0] = ticker;
             args[1] = ceoOrCfo;
             args[2] = days;
-            object result = FactUdf.BatchRunner.Run(gwbName, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoHirePerform, args);
+            object result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoHirePerform, args);
             // An #N/A result is returned without the caller reference, so it is not tied back to
             // the cell; any other result is.
             if (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA)

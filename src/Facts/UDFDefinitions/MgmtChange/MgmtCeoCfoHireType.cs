@@ -41,10 +41,10 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             // Wizard or unauthenticated calls stop here, before any batch work.
             if (dealWithWizard != null)
                 return dealWithWizard;
-            string activeWorkbook = (String)XlCall.Excel(XlCall.xlSheetNm, caller);
+            string sheetName = (String)XlCall.Excel(XlCall.xlSheetNm, caller);
             // Group 1 of the workbook-name regex picks the batch; an unmatched name becomes an
             // empty string.
-            string gwbName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(activeWorkbook).Groups[1].Value;
+            string workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 
             // Days comes before currentOrPrior here, matching the Excel argument order and the
             // FactMgmtCeoCfoHireType constructor.
@@ -53,7 +53,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             args[1] = ceoOrCfo;
             args[2] = days;
             args[3] = currentOrPrior;
-            object result = FactUdf.BatchRunner.Run(gwbName, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoHireType, args);
+            object result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoHireType, args);
             // #N/A goes back with a null caller, while other results keep their cell reference.
             if (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA)
                 return FactUdf.ReturnHelper(result, null);

@@ -42,10 +42,10 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             // those cases.
             if (dealWithWizard != null)
                 return dealWithWizard;
-            string activeWorkbook = (String)XlCall.Excel(XlCall.xlSheetNm, caller);
+            string sheetName = (String)XlCall.Excel(XlCall.xlSheetNm, caller);
             // The workbook key is group 1 of the application's regex match; a non-matching sheet
             // name yields an empty key.
-            string gwbName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(activeWorkbook).Groups[1].Value;
+            string workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 
             // The order here must line up with the FactMgmtCeoCfoHires constructor: ticker,
             // position, interim flag, days.
@@ -54,7 +54,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             args[1] = ceoOrCfo;
             args[2] = interim;
             args[3] = days;
-            object result = FactUdf.BatchRunner.Run(gwbName, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoHires, args);
+            object result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoHires, args);
             // #N/A is handed back without the caller, unlike every other result, which keeps its
             // cell reference.
             if (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA)

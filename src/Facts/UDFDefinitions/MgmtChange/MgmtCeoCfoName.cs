@@ -39,10 +39,10 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             // that placeholder instead.
             if (dealWithWizard != null)
                 return dealWithWizard;
-            string activeWorkbook = (String)XlCall.Excel(XlCall.xlSheetNm, caller);
+            string sheetName = (String)XlCall.Excel(XlCall.xlSheetNm, caller);
             // The batch key is capture group 1 of WorkbookNameRegex; a name with no match gives an
             // empty key.
-            string gwbName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(activeWorkbook).Groups[1].Value;
+            string workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 
             // Must follow the FactMgmtCeoCfoName constructor order: ticker, position, current or
             // prior.
@@ -50,7 +50,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             args[0] = ticker;
             args[1] = ceoOrCfo;
             args[2] = currentOrPrior;
-            object result = FactUdf.BatchRunner.Run(gwbName, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoName, args);
+            object result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactMgmtCeoCfoName, args);
             // Only #N/A is returned without the caller; all other results keep their cell
             // reference.
             if (result is ExcelError && (ExcelError)result == ExcelError.ExcelErrorNA)

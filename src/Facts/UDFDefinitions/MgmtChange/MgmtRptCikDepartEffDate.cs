@@ -32,16 +32,16 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             if (returnValueFunctionWizardCheck != null)
                 return returnValueFunctionWizardCheck;
 
-            var caller = (string)XlCall.Excel(XlCall.xlSheetNm, callingCell);
+            var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, callingCell);
             // Groups[1] of a failed match is an empty string, so a sheet name that does not fit
-            // the pattern yields an empty scorecard rather than an exception.
-            var scorecard = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(caller).Groups[1].Value;
+            // the pattern yields an empty workbook name rather than an exception.
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
             // The order ticker then rptCik must match the constructor arguments of
             // FactMgmtRptCikDepartEffDate, which BatchRunner is handed by enum value.
-            object[] v = new object[2];
-            v[0] = ticker;
-            v[1] = rptCik;
-            var factReturn = FactUdf.BatchRunner.Run(scorecard, FactIdentities.FactUdfNameEnum.FactMgmtRptCikDepartEffDate, v);
+            object[] args = new object[2];
+            args[0] = ticker;
+            args[1] = rptCik;
+            var factReturn = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactMgmtRptCikDepartEffDate, args);
 
             // reset the return if the function argument validations fail (so no RTD call is made)
             if (factReturn is ExcelError && (ExcelError)factReturn == ExcelError.ExcelErrorNA) //see @NullExcelArgSpecialCase

@@ -40,7 +40,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             // no match, the group value is an empty string.
             string sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
             var regexCheck = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName);
-            string uuid = regexCheck.Groups[1].Value;
+            string workbookName = regexCheck.Groups[1].Value;
             // Order must match the constructor of FactMgmtRptCikGender after requestId.
             object[] parameters = new object[]
             {
@@ -48,7 +48,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             };
 
             var run = FactUdf.BatchRunner.Run(
-                uuid,
+                workbookName,
                 FactIdentities.FactUdfNameEnum.FactMgmtRptCikGender,
                 parameters);
 

@@ -42,7 +42,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             // name; an unmatched name yields an empty key.
             string sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
             var regexCheck = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName);
-            string uuid = regexCheck.Groups[1].Value;
+            string workbookName = regexCheck.Groups[1].Value;
             // Ticker then rptCik; this order must match the FactMgmtRptCikHireDiscDate constructor
             // after requestId.
             object[] parameters = new object[]
@@ -52,7 +52,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             };
 
             var run = FactUdf.BatchRunner.Run(
-                uuid,
+                workbookName,
                 FactIdentities.FactUdfNameEnum.FactMgmtRptCikHireDiscDate,
                 parameters);
 

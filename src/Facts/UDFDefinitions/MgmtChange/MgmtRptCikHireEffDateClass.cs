@@ -42,7 +42,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             // with no match it is an empty string.
             string sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
             var regexCheck = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName);
-            string uuid = regexCheck.Groups[1].Value;
+            string workbookName = regexCheck.Groups[1].Value;
             // Ticker then rptCik; this must match the parameter order of the
             // FactMgmtRptCikHireEffDate constructor.
             object[] parameters = new object[]
@@ -52,7 +52,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             };
 
             var run = FactUdf.BatchRunner.Run(
-                uuid,
+                workbookName,
                 FactIdentities.FactUdfNameEnum.FactMgmtRptCikHireEffDate,
                 parameters);
 

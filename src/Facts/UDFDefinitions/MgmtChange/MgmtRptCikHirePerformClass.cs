@@ -44,7 +44,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             // empty key.
             string sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
             var regexCheck = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName);
-            string uuid = regexCheck.Groups[1].Value;
+            string workbookName = regexCheck.Groups[1].Value;
             // rptCik then days; this order must match the FactMgmtRptCikHirePerform constructor,
             // where days is optional and may arrive empty.
             object[] parameters = new object[]
@@ -54,7 +54,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             };
 
             var run = FactUdf.BatchRunner.Run(
-                uuid,
+                workbookName,
                 FactIdentities.FactUdfNameEnum.FactMgmtRptCikHirePerform,
                 parameters);
 

@@ -27,13 +27,13 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             // Reading the sheet name needs the function to be registered as macro-type, which is
             // why the doc attribute sets IsMacroType = true.
             var wsName = (string)XlCall.Excel(XlCall.xlSheetNm, reference);
-            // Group 1 of the workbook-name pattern supplies the application ID. If the name does
+            // Group 1 of the workbook-name pattern supplies the workbook name. If the name does
             // not match, Value is an empty string rather than null.
-            var applicationId = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(wsName).Groups[1].Value;
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(wsName).Groups[1].Value;
             // The values stay in the same order as the FactMgmtRptCikHireType constructor
             // parameters that follow requestId.
             object[] vals = { ticker, rptCik };
-            var retVal = FactUdf.BatchRunner.Run(applicationId, FactIdentities.FactUdfNameEnum.FactMgmtRptCikHireType, vals);
+            var retVal = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactMgmtRptCikHireType, vals);
             // A #N/A result is returned without the caller reference, while every other result is
             // tied back to the calling cell.
             if (retVal is ExcelError && (ExcelError)retVal == ExcelError.ExcelErrorNA)

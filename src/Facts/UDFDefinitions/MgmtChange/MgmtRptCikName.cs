@@ -25,12 +25,12 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
             // Reading the sheet name needs macro-type registration, which IsMacroType = true on
             // the doc attribute provides.
             var wsName = (string)XlCall.Excel(XlCall.xlSheetNm, reference);
-            // If the sheet name fails the workbook pattern, the application ID becomes an empty
+            // If the sheet name fails the workbook pattern, the workbook name becomes an empty
             // string.
-            var applicationId = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(wsName).Groups[1].Value;
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(wsName).Groups[1].Value;
             // This is a single-element array because the request carries no ticker.
             object[] vals = { rptCik };
-            var retVal = FactUdf.BatchRunner.Run(applicationId, FactIdentities.FactUdfNameEnum.FactMgmtRptCikName, vals);
+            var retVal = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactMgmtRptCikName, vals);
             // For #N/A, the caller reference is left out of the call to ReturnHelper.
             if (retVal is ExcelError && (ExcelError)retVal == ExcelError.ExcelErrorNA)
             {

@@ -25,13 +25,13 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
 
             // Reading the sheet name only works because the function is registered as macro-type.
             var wsName = (string)XlCall.Excel(XlCall.xlSheetNm, reference);
-            // Regex group 1 yields the application ID, and an unmatched name gives an empty
+            // Regex group 1 yields the workbook name, and an unmatched name gives an empty
             // string.
-            var applicationId = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(wsName).Groups[1].Value;
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(wsName).Groups[1].Value;
             // Ticker comes before insider ID here, matching the order of the constructor
             // parameters after requestId.
             object[] vals = { ticker, rptCik };
-            var retVal = FactUdf.BatchRunner.Run(applicationId, FactIdentities.FactUdfNameEnum.FactMgmtRptCikPositionTitle, vals);
+            var retVal = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactMgmtRptCikPositionTitle, vals);
             // Only #N/A skips the caller reference; results and other errors keep it.
             if (retVal is ExcelError && (ExcelError)retVal == ExcelError.ExcelErrorNA)
             {

@@ -25,12 +25,12 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.MgmtChange
 
             // Reading the sheet name requires macro-type registration, set by IsMacroType = true.
             var wsName = (string)XlCall.Excel(XlCall.xlSheetNm, reference);
-            // An unmatched workbook name yields an empty application ID rather than an exception.
-            var applicationId = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(wsName).Groups[1].Value;
+            // An unmatched sheet name yields an empty workbook name rather than an exception.
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(wsName).Groups[1].Value;
             // The three values follow the constructor order after requestId: ticker, screen ID,
             // then days.
             object[] vals = { ticker, screenId, days };
-            var retVal = FactUdf.BatchRunner.Run(applicationId, FactIdentities.FactUdfNameEnum.FactMgmtScreenCount, vals);
+            var retVal = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactMgmtScreenCount, vals);
             // A #N/A result is returned with no caller reference; anything else is bound to the
             // calling cell.
             if (retVal is ExcelError && (ExcelError)retVal == ExcelError.ExcelErrorNA)
