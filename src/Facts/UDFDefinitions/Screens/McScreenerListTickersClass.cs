@@ -33,13 +33,13 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Screens {
 					ExcelReference caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
 					// A non-null value means the Function Wizard is open or the user is not
 					// authenticated, so it is returned at once.
-					dynamic objB = FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
-					if (objB != null)
+					dynamic wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
+					if (wizardResult != null)
 					{
-						return objB;
+						return wizardResult;
 					}
-					object value1 = XlCall.Excel(XlCall.xlSheetNm, caller);
-					Match match = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match((string)value1);
+					object sheetName = XlCall.Excel(XlCall.xlSheetNm, caller);
+					Match match = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match((string)sheetName);
 					string workbook = match.Groups[1].Value;
 					object[] parameters = new object[]{ appPrefId, days, sortType, duplicates, outputColumns };
 					object returnValue = FactUdf.BatchRunner.Run(workbook, FactIdentities.FactUdfNameEnum.FactMcScreenerListTickers, parameters);
@@ -51,8 +51,8 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.Screens {
 					}					
 					// The result is passed on as dynamic to the resizer, which expands the array
 					// returned to the caller.
-					dynamic value2 = FactUdf.ReturnHelper(returnValue, caller);
-					return ArrayResizer.ArrayResizer.Resize(value2);
+					dynamic callerResult = FactUdf.ReturnHelper(returnValue, caller);
+					return ArrayResizer.ArrayResizer.Resize(callerResult);
 			}
 		}
 	}

@@ -26,17 +26,17 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SecFilings {
 					// The caller is null when the function is not invoked from a cell; the helper
 					// below receives it as is.
 					ExcelReference caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
-					dynamic objB = FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
+					dynamic wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
 					// A non-null result from the helper ends the call here, so nothing is batched
 					// while the Function Wizard is open or the user is not signed in.
-					if (objB != null)
+					if (wizardResult != null)
 					{
-						return objB;
+						return wizardResult;
 					}
-					object value1 = XlCall.Excel(XlCall.xlSheetNm, caller);
+					object sheetName = XlCall.Excel(XlCall.xlSheetNm, caller);
 					// Group 1 of the workbook regex is taken as the workbook name; with no match
 					// it is an empty string, not null.
-					Match match = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match((string)value1);
+					Match match = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match((string)sheetName);
 					string workbook = match.Groups[1].Value;
 					object[] parameters = new object[]{ searchId };
 					object returnValue = FactUdf.BatchRunner.Run(workbook, FactIdentities.FactUdfNameEnum.FactSecSearchName, parameters);

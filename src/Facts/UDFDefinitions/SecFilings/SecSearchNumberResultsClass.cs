@@ -31,13 +31,13 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SecFilings {
 					ExcelReference caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
 					// A non-null value here means the Function Wizard is open or the user is not
 					// authenticated, and it is returned instead of sending a request.
-					dynamic objB = FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
-					if (objB != null)
+					dynamic wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
+					if (wizardResult != null)
 					{
-						return objB;
+						return wizardResult;
 					}
-					object value1 = XlCall.Excel(XlCall.xlSheetNm, caller);
-					Match match = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match((string)value1);
+					object sheetName = XlCall.Excel(XlCall.xlSheetNm, caller);
+					Match match = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match((string)sheetName);
 					string workbook = match.Groups[1].Value;
 					// These values are passed in the same order as the FactSecSearchNumberResults
 					// constructor takes them after requestId.

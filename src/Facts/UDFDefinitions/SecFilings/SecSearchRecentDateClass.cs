@@ -29,15 +29,15 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SecFilings {
 					ExcelReference caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
 					// This returns early while the Function Wizard is open or the user is not
 					// authenticated, so no request is queued.
-					dynamic objB = FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
-					if (objB != null)
+					dynamic wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
+					if (wizardResult != null)
 					{
-						return objB;
+						return wizardResult;
 					}
-					object value1 = XlCall.Excel(XlCall.xlSheetNm, caller);
+					object sheetName = XlCall.Excel(XlCall.xlSheetNm, caller);
 					// The sheet reference contains the workbook name, and regex group 1 extracts
 					// it. When nothing matches, the value is an empty string.
-					Match match = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match((string)value1);
+					Match match = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match((string)sheetName);
 					string workbook = match.Groups[1].Value;
 					object[] parameters = new object[]{ searchId, days, ticker };
 					object returnValue = FactUdf.BatchRunner.Run(workbook, FactIdentities.FactUdfNameEnum.FactSecSearchRecentDate, parameters);
