@@ -23,31 +23,31 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SecFilings
             [ExcelArgument(Description = "Enter the Ticker of the Stock Symbol - if entering directly in the formula enter with quotes, i.e. \"MFST\"")] string ticker,
             [ExcelArgument(Description = "Enter as 2017 or reference a cell with a year - the formula will reference this year.")] string year)
         {
-            var functionCall = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
+            var caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
             
-            var returnValue = FactUdf.HandleFunctionWizardAndNoAuthentication(functionCall);
+            var wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
             
-            if (returnValue != null)
+            if (wizardResult != null)
             {
-                return returnValue;
+                return wizardResult;
             }
             
-            var file = ((string) XlCall.Excel(XlCall.xlSheetNm, functionCall));
+            var sheetName = ((string) XlCall.Excel(XlCall.xlSheetNm, caller));
             
             // The workbook name from regex group one keys the batch this request joins.
-            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(file).Groups[1].Value;
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
             
-            var analysisTypeArguments = new object[] { ticker, year};
+            var arguments = new object[] { ticker, year};
 
-            var facts = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactSec10KDate, analysisTypeArguments);
+            var result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactSec10KDate, arguments);
             
             // A #N/A result is returned without the calling cell reference.
-            if (facts is ExcelError value && value == ExcelError.ExcelErrorNA)
+            if (result is ExcelError value && value == ExcelError.ExcelErrorNA)
             {
-                return FactUdf.ReturnHelper(facts, null);
+                return FactUdf.ReturnHelper(result, null);
             }
 
-            return FactUdf.ReturnHelper(facts, functionCall);
+            return FactUdf.ReturnHelper(result, caller);
         }
     }
 

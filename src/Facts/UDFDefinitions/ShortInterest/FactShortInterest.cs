@@ -33,10 +33,10 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.ShortInterest
 			{
 				return handlerFunctionWizardAndNoAuthenticationResult;
 			}
-			var workbook = (string)XlCall.Excel(XlCall.xlSheetNm, caller); // "[Book1]Sheet1"
+			var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller); // "[Book1]Sheet1"
 			// Group 1 of the regex takes the book name from the "[Book]Sheet" text, so calls are
 			// batched per workbook.
-			var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbook).Groups[1].Value;
+			var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 			var parameters = new object[] {
                                                 ticker, 
                                                 date

@@ -31,35 +31,35 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.ShortInterest
         {
             // xlfCaller is allowed because the function is registered as macro type; it gives the
             // calling cell, used later to place the result.
-            var functionCall = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
+            var caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
 
-            var returnValue = FactUdf.HandleFunctionWizardAndNoAuthentication(functionCall);
+            var wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
 
             // A non-null value means the call must stop here and that value goes straight back to
             // the cell.
-            if (returnValue != null)
+            if (wizardResult != null)
             {
-                return returnValue;
+                return wizardResult;
             }
 
-            var file = ((string) XlCall.Excel(XlCall.xlSheetNm, functionCall));
+            var sheetName = ((string) XlCall.Excel(XlCall.xlSheetNm, caller));
 
             // Requests are batched by workbook, so the name taken from regex group one is the
             // batch key.
-            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(file).Groups[1].Value;
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 
-            var analysisTypeArguments = new object[] { ticker, date };
+            var arguments = new object[] { ticker, date };
 
-            var facts = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactShortInterestDaysToCover, analysisTypeArguments);
+            var result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactShortInterestDaysToCover, arguments);
 
             // For a #N/A result the caller cell is not passed on, so no cell-specific handling is
             // applied.
-            if (facts is ExcelError value && value == ExcelError.ExcelErrorNA)
+            if (result is ExcelError value && value == ExcelError.ExcelErrorNA)
             {
-                return FactUdf.ReturnHelper(facts, null);
+                return FactUdf.ReturnHelper(result, null);
             }
 
-            return FactUdf.ReturnHelper(facts, functionCall);
+            return FactUdf.ReturnHelper(result, caller);
         }
     }
 

@@ -31,32 +31,32 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.ShortInterest
         {
             // Needs macro-type registration; the calling cell is used for the sheet name and for
             // shaping the result.
-            var functionCall = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
+            var caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
 
-            var returnValue = FactUdf.HandleFunctionWizardAndNoAuthentication(functionCall);
+            var wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
 
-            if (returnValue != null)
+            if (wizardResult != null)
             {
-                return returnValue;
+                return wizardResult;
             }
 
-            var file = ((string) XlCall.Excel(XlCall.xlSheetNm, functionCall));
+            var sheetName = ((string) XlCall.Excel(XlCall.xlSheetNm, caller));
 
             // The first regex group of the sheet name is the workbook key that groups batched
             // requests.
-            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(file).Groups[1].Value;
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
 
-            var analysisTypeArguments = new object[] { ticker, date };
+            var arguments = new object[] { ticker, date };
 
-            var facts = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactShortInterestPercentSharesOutstanding, analysisTypeArguments);
+            var result = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactShortInterestPercentSharesOutstanding, arguments);
 
             // #N/A is returned without the caller reference, unlike other results.
-            if (facts is ExcelError value && value == ExcelError.ExcelErrorNA)
+            if (result is ExcelError value && value == ExcelError.ExcelErrorNA)
             {
-                return FactUdf.ReturnHelper(facts, null);
+                return FactUdf.ReturnHelper(result, null);
             }
 
-            return FactUdf.ReturnHelper(facts, functionCall);
+            return FactUdf.ReturnHelper(result, caller);
         }
     }
 
