@@ -36,7 +36,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
             string fullXlSheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
             // Group 1 of the application's regex picks the name out of the full sheet name; if it
             // does not match, the name is empty.
-            string sheetName = RalvoNor.Addin.Excel.AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(fullXlSheetName).Groups[1].Value;
+            string workbookName = RalvoNor.Addin.Excel.AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(fullXlSheetName).Groups[1].Value;
 
             var argumentsCollection = new object[]
             {
@@ -45,7 +45,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
 
             // The argument order must match the FactSuperFundAsOfQuarter constructor after
             // requestId.
-            object retVal = FactUdf.BatchRunner.Run(sheetName, FactIdentities.FactUdfNameEnum.FactSuperFundAsOfQuarter, argumentsCollection);
+            object retVal = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactSuperFundAsOfQuarter, argumentsCollection);
 
             // A #N/A result goes back without the caller, so ReturnHelper gets no cell to tie it
             // to.

@@ -42,7 +42,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
             string fullXlSheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
             // Group 1 of WorkbookNameRegex gives the name passed to the batch runner; with no
             // match it is an empty string.
-            string sheetName = RalvoNor.Addin.Excel.AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(fullXlSheetName).Groups[1].Value;
+            string workbookName = RalvoNor.Addin.Excel.AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(fullXlSheetName).Groups[1].Value;
 
             // Order ticker, sfid, period must match the constructor of FactSuperFundAvgBuyPrice
             // after requestId.
@@ -52,7 +52,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
             };
 
             // period stays a string here; values like 4, 8 or 20 are passed on unchecked.
-            object retVal = FactUdf.BatchRunner.Run(sheetName, FactIdentities.FactUdfNameEnum.FactSuperFundAvgBuyPrice, argumentsCollection);
+            object retVal = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactSuperFundAvgBuyPrice, argumentsCollection);
 
             // #N/A is returned without the caller reference, unlike every other result.
             if (retVal is ExcelError && ((ExcelError)retVal) == ExcelError.ExcelErrorNA)

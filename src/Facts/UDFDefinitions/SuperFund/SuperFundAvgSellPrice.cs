@@ -43,7 +43,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
             string fullXlSheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
             // Group 1 of WorkbookNameRegex gives the name used by the batch runner; an empty
             // string when it does not match.
-            string sheetName = RalvoNor.Addin.Excel.AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(fullXlSheetName).Groups[1].Value;
+            string workbookName = RalvoNor.Addin.Excel.AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(fullXlSheetName).Groups[1].Value;
 
             // Order ticker, sfid, period must match the FactSuperFundAvgSellPrice constructor
             // after requestId.
@@ -53,7 +53,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
             };
 
             // period is passed on as text and is not checked here.
-            object retVal = FactUdf.BatchRunner.Run(sheetName, FactIdentities.FactUdfNameEnum.FactSuperFundAvgSellPrice, argumentsCollection);
+            object retVal = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactSuperFundAvgSellPrice, argumentsCollection);
 
             // Only #N/A is handed to ReturnHelper without the caller.
             if (retVal is ExcelError && ((ExcelError)retVal) == ExcelError.ExcelErrorNA)

@@ -42,7 +42,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
 
             string fullXlSheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
             // Group 1 of WorkbookNameRegex; an empty string when the sheet name does not match.
-            string sheetName = RalvoNor.Addin.Excel.AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(fullXlSheetName).Groups[1].Value;
+            string workbookName = RalvoNor.Addin.Excel.AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(fullXlSheetName).Groups[1].Value;
 
             // quarter is passed on in its "QX'YY" text form; the order of arguments must match the
             // request type for FactSuperFundEstBuySell.
@@ -51,7 +51,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions.SuperFund
                 ticker, sfid, quarter, classtype
             };
 
-            object retVal = FactUdf.BatchRunner.Run(sheetName, FactIdentities.FactUdfNameEnum.FactSuperFundEstBuySell, argumentsCollection);
+            object retVal = FactUdf.BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.FactSuperFundEstBuySell, argumentsCollection);
 
             // #N/A is returned without the caller cell.
             if (retVal is ExcelError && ((ExcelError)retVal) == ExcelError.ExcelErrorNA)
