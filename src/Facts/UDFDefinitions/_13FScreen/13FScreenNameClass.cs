@@ -40,11 +40,11 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions._13FScreen
 
             string strSheet = (string)XlCall.Excel(XlCall.xlSheetNm, callerReference);
 
-            // The subscription is taken from the first capture group of the workbook-name regex
+            // The workbook name is taken from the first capture group of the workbook-name regex
             // over the caller's sheet name; a non-match yields an empty string, not an error.
-            var factsSubscription = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(strSheet).Groups[1].Value;
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(strSheet).Groups[1].Value;
             object[] udfInputs = { screenId };
-            var res = BatchRunner.Run(factsSubscription, FactIdentities.FactUdfNameEnum.Fact_13FScreenName, udfInputs);
+            var res = BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.Fact_13FScreenName, udfInputs);
             // #N/A goes back without the caller reference, so it is not tied to the cell; any
             // other result is returned against the calling cell.
             if (res is ExcelError && (ExcelError)res == ExcelError.ExcelErrorNA)

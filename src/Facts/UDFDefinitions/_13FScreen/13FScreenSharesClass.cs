@@ -42,13 +42,13 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions._13FScreen
 
             string strSheet = (string)XlCall.Excel(XlCall.xlSheetNm, callerReference);
 
-            // Group 1 of the workbook-name regex over the sheet name picks the subscription; with
+            // Group 1 of the workbook-name regex over the sheet name picks the workbook name; with
             // no match this is an empty string.
-            var factsSubscription = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(strSheet).Groups[1].Value;
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(strSheet).Groups[1].Value;
             // Order must match the constructor's ticker, screenId, quarter parameters that the
             // batch request is built from.
             object[] udfInputs = { ticker, screenId, quarter };
-            var res = BatchRunner.Run(factsSubscription, FactIdentities.FactUdfNameEnum.Fact_13FScreenShares, udfInputs);
+            var res = BatchRunner.Run(workbookName, FactIdentities.FactUdfNameEnum.Fact_13FScreenShares, udfInputs);
             // #N/A is returned without the caller reference; every other result is returned
             // against the calling cell.
             if (res is ExcelError && (ExcelError)res == ExcelError.ExcelErrorNA)

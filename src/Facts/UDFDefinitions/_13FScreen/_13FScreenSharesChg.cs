@@ -40,13 +40,13 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions._13FScreen
             var caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
             // A non-null response skips the query and goes back to the cell as is. Null means
             // carry on.
-            var _13FScreenSharesChgResponse = FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
-            if(_13FScreenSharesChgResponse == null)
+            var wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
+            if(wizardResult == null)
             {
-                var workbookName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+                var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
                 // Group 1 of the add-in's workbook-name pattern is taken as the workbook id. With
                 // no match, Value is an empty string.
-                var workbookId = RalvoNor.Addin.Excel.AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbookName).Groups[1].Value;
+                var workbookId = RalvoNor.Addin.Excel.AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
                 // Same order as the request constructor's parameters after requestId.
                 var argsArray = new object[] { ticker, screenId, quarter };
                 var queryResult = FactUdf.BatchRunner.Run(workbookId, FactIdentities.FactUdfNameEnum.Fact_13FScreenSharesChg, argsArray);
@@ -58,7 +58,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions._13FScreen
                 }
                 return FactUdf.ReturnHelper(queryResult, caller);
             }
-            return _13FScreenSharesChgResponse;
+            return wizardResult;
         }
     }
 

@@ -39,13 +39,13 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions._13FScreen
         {
             var caller = XlCall.Excel(XlCall.xlfCaller) as ExcelReference;
             // A non-null response skips the query and is returned unchanged. Null means carry on.
-            var _13FScreenValueResponse = FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
-            if(_13FScreenValueResponse == null)
+            var wizardResult = FactUdf.HandleFunctionWizardAndNoAuthentication(caller);
+            if(wizardResult == null)
             {
-                var workbookName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
+                var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, caller);
                 // Group 1 of the workbook-name pattern is the workbook id. When the pattern fails
                 // to match, this is an empty string.
-                var workbookId = RalvoNor.Addin.Excel.AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(workbookName).Groups[1].Value;
+                var workbookId = RalvoNor.Addin.Excel.AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName).Groups[1].Value;
                 // Same order as the request constructor's parameters after requestId.
                 var argsArray = new object[] { ticker, screenId, quarter };
                 var queryResult = FactUdf.BatchRunner.Run(workbookId, FactIdentities.FactUdfNameEnum.Fact_13FScreenValue, argsArray);
@@ -57,7 +57,7 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions._13FScreen
                 }
                 return FactUdf.ReturnHelper(queryResult, caller);
             }
-            return _13FScreenValueResponse;
+            return wizardResult;
         }
     }
 
