@@ -44,9 +44,9 @@ namespace RalvoNor.Addin.Excel.UI.Logging.ViewModel
         {
             if (File.Exists(AddIn.GetRalvoNorApplication().RalvoNorMasterLogFilePath))
             {
-                var masterMasterLogFileLines = await WriteSafeReadAllLines(AddIn.GetRalvoNorApplication().RalvoNorMasterLogFilePath);
-                WholeLogFile = @"Master Log File:" + Environment.NewLine + Environment.NewLine + string.Join(Environment.NewLine, masterMasterLogFileLines) + Environment.NewLine + Environment.NewLine;
-                Count += masterMasterLogFileLines.Length;
+                var masterLogFileLines = await WriteSafeReadAllLines(AddIn.GetRalvoNorApplication().RalvoNorMasterLogFilePath);
+                WholeLogFile = @"Master Log File:" + Environment.NewLine + Environment.NewLine + string.Join(Environment.NewLine, masterLogFileLines) + Environment.NewLine + Environment.NewLine;
+                Count += masterLogFileLines.Length;
             }
             
             if (File.Exists(AddIn.GetRalvoNorApplication().RalvoNorLogFilePath))
