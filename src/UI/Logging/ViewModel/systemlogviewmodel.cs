@@ -74,9 +74,9 @@ namespace RalvoNor.Addin.Excel.UI.Logging.ViewModel
             return Task.Run(() =>
             {
                 // FileShare.ReadWrite lets this read a log the logger still has open for writing.
-                using (var csv = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                using (var fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
-                    using (var sr = new StreamReader(csv, Encoding.UTF8))
+                    using (var sr = new StreamReader(fileStream, Encoding.UTF8))
                     {
                         var file = new List<string>();
                         while (!sr.EndOfStream)
@@ -141,13 +141,13 @@ namespace RalvoNor.Addin.Excel.UI.Logging.ViewModel
 
                 // Create mode fails if a zip of the same name exists, so two exports within the
                 // same second collide.
-                using (var compressedFileStream = System.IO.Compression.ZipFile.Open(zipFilename, System.IO.Compression.ZipArchiveMode.Create))
+                using (var archive = System.IO.Compression.ZipFile.Open(zipFilename, System.IO.Compression.ZipArchiveMode.Create))
                 {
                     var logFile = AddIn.GetRalvoNorApplication().RalvoNorLogFilePath;
 
                     if (File.Exists(logFile))
                     {
-                        WriteSafeCreateEntryFromFile(compressedFileStream, logFile, logFileName + @".log");
+                        WriteSafeCreateEntryFromFile(archive, logFile, logFileName + @".log");
                     }
 
                     // Also includes rolled-over files .1 to .5; any beyond 5 are left out.
@@ -155,7 +155,7 @@ namespace RalvoNor.Addin.Excel.UI.Logging.ViewModel
                     {
                         if (File.Exists(logFile + @"." + i))
                         {
-                            WriteSafeCreateEntryFromFile(compressedFileStream, logFile + @"." + i, logFileName + @".log." + i);
+                            WriteSafeCreateEntryFromFile(archive, logFile + @"." + i, logFileName + @".log." + i);
                         }
                     }
 
@@ -163,14 +163,14 @@ namespace RalvoNor.Addin.Excel.UI.Logging.ViewModel
 
                     if (File.Exists(masterLogFile))
                     {
-                        WriteSafeCreateEntryFromFile(compressedFileStream, masterLogFile, masterLogFileName + @".log");
+                        WriteSafeCreateEntryFromFile(archive, masterLogFile, masterLogFileName + @".log");
                     }
 
                     for (var i = 1; i <= 5; ++i)
                     {
                         if (File.Exists(masterLogFile + @"." + i))
                         {
-                            WriteSafeCreateEntryFromFile(compressedFileStream, masterLogFile + @"." + i, masterLogFileName + @".log." + i);
+                            WriteSafeCreateEntryFromFile(archive, masterLogFile + @"." + i, masterLogFileName + @".log." + i);
                         }
                     }
                 }
