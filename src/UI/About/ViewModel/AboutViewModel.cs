@@ -90,9 +90,8 @@ namespace RalvoNor.Addin.Excel.UI.About.ViewModel
             var url = new Uri(config.FullTrunkUrl);
 
             const string changeLogPart = "excel/changelog.php?ver=";
-            const string guid = "7395468C-7D63-410C-8ADA-897310B63EBC";
 
-            var logUrl = string.Format("{0}://{1}/{2}{3}", url.Scheme, url.Host, changeLogPart, guid);
+            var logUrl = string.Format("{0}://{1}/{2}{3}", url.Scheme, url.Host, changeLogPart, RalvoNorApplication.AddinVersionGuid);
 
             // Launching a URL through ProcessStartInfo relies on shell execution, which is the
             // default on .NET Framework.

@@ -133,8 +133,8 @@ namespace RalvoNor.Addin.Excel.UI.Logging.ViewModel
                 // Slashes and colons in the invariant date would be illegal in a file name, so
                 // they become underscores; spaces remain.
                 var nowString = DateTime.UtcNow.ToString(System.Globalization.CultureInfo.InvariantCulture).Replace('/','_').Replace(':','_');
-                var logFileName = @"VerityLogFileFor_7395468C-7D63-410C-8ADA-897310B63EBC_At_" + nowString;
-                var masterLogFileName = @"VerityMasterLogFileFor_7395468C-7D63-410C-8ADA-897310B63EBC_At_" + nowString;
+                var logFileName = @"VerityLogFileFor_" + RalvoNorApplication.AddinVersionGuid + @"_At_" + nowString;
+                var masterLogFileName = @"VerityMasterLogFileFor_" + RalvoNorApplication.AddinVersionGuid + @"_At_" + nowString;
 
                 // Plain concatenation, so the folder path must already end with a separator.
                 var zipFilename = AddIn.GetRalvoNorApplication().RalvoNorFolderPath + logFileName + @".zip";
