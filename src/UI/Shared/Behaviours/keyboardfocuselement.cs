@@ -36,7 +36,6 @@ namespace RalvoNor.Addin.Excel.UI.Shared.Behaviours
             control.Dispatcher.InvokeAsync(() =>
             {
                 Keyboard.Focus(control);
-                return;
             });
         }
     }
