@@ -345,10 +345,10 @@ namespace RalvoNor.Addin.Excel
         internal void UpdateRegistryKey(string keyName, string keyValue)
         {
             var wow = Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32;
-            using var rkLm = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, wow);
+            using var currentUserKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, wow);
 
             using var rootKey =
-            rkLm.OpenSubKey(Resources.RegistryKeysRoot, true);
+            currentUserKey.OpenSubKey(Resources.RegistryKeysRoot, true);
 
             rootKey?.SetValue(keyName, keyValue, RegistryValueKind.String);
         }
@@ -356,10 +356,10 @@ namespace RalvoNor.Addin.Excel
         internal string GetRegistryKey(string keyName)
         {
             var wow = Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32;
-            using var rkLm = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, wow);
+            using var currentUserKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, wow);
 
             using var rootKey =
-                rkLm.OpenSubKey(Resources.RegistryKeysRoot, true);
+                currentUserKey.OpenSubKey(Resources.RegistryKeysRoot, true);
 
             if (rootKey != null)
             {
@@ -377,10 +377,10 @@ namespace RalvoNor.Addin.Excel
         internal void DeleteRegistryKey(string keyName)
         {
             var wow = Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32;
-            using var rkLm = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, wow);
+            using var currentUserKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, wow);
 
             using var rootKey =
-                rkLm.OpenSubKey(Resources.RegistryKeysRoot, true);
+                currentUserKey.OpenSubKey(Resources.RegistryKeysRoot, true);
 
             if (rootKey != null)
                 if (rootKey.GetValue(keyName) != null)
