@@ -235,11 +235,11 @@ namespace RalvoNor.Addin.Excel
             }
             var process = new ApiProcess(this, workbookName, null);
 
-            var checkUpdatesTask = await CurrentApiRequestHandler.CheckForUpdates(this, process);
-            if ((checkUpdatesTask.WrappedData != null) && (checkUpdatesTask.ErrorData == null))
-                if (checkUpdatesTask.WrappedData.UpdateAvailable == true)
+            var updateResponse = await CurrentApiRequestHandler.CheckForUpdates(this, process);
+            if ((updateResponse.WrappedData != null) && (updateResponse.ErrorData == null))
+                if (updateResponse.WrappedData.UpdateAvailable == true)
                 {
-                    if (GetRegistryKey(Resources.UpdateDialogRegistryKey) != checkUpdatesTask.WrappedData.LatestVersion.Id)
+                    if (GetRegistryKey(Resources.UpdateDialogRegistryKey) != updateResponse.WrappedData.LatestVersion.Id)
                     {
                         var dialogResult = MessageBox.Show(
                                 new WindowWrapper(CurrentExcelWindowHwnd), Resources.UpdateDialogMessage, Resources.UpdateDialogTitle, MessageBoxButtons.YesNo);
@@ -251,7 +251,7 @@ namespace RalvoNor.Addin.Excel
                         }
                         if (dialogResult == DialogResult.No)
                         {
-                            UpdateRegistryKey(Resources.UpdateDialogRegistryKey, checkUpdatesTask.WrappedData.LatestVersion.Id);
+                            UpdateRegistryKey(Resources.UpdateDialogRegistryKey, updateResponse.WrappedData.LatestVersion.Id);
                             AddinUpdateAvailable = true;
                             // ExcelAsyncUtil is fine without application level reference (GetRalvoNorApplication())
                             ExcelAsyncUtil.QueueAsMacro(delegate { MyRibbon.RalvoNorRibbonUi.Invalidate(); });
@@ -277,23 +277,21 @@ namespace RalvoNor.Addin.Excel
 
                 var process = new ApiProcess(this, workbookName, null);
 
-                var updateRequestTask = await CurrentApiRequestHandler.CheckForUpdates(this, process);
-                if ((updateRequestTask.WrappedData != null) && (updateRequestTask.ErrorData == null))
+                var updateResponse = await CurrentApiRequestHandler.CheckForUpdates(this, process);
+                if ((updateResponse.WrappedData != null) && (updateResponse.ErrorData == null))
                 {
-                    if (updateRequestTask.WrappedData.UpdateAvailable)
+                    if (updateResponse.WrappedData.UpdateAvailable)
                     {
-                        var appInstallationPath = RalvoNorFolderPath;
+                        var di = Directory.CreateDirectory(RalvoNorFolderPath + Resources.UpdateFolderPath);
 
-                        var di = Directory.CreateDirectory(appInstallationPath + Resources.UpdateFolderPath);
-
-                        var downloadUri = AddIn.GetRalvoNorApplication().Is64BitAddin ? updateRequestTask.WrappedData.LatestVersion.Install64Uri : updateRequestTask.WrappedData.LatestVersion.Install32Uri;
+                        var downloadUri = AddIn.GetRalvoNorApplication().Is64BitAddin ? updateResponse.WrappedData.LatestVersion.Install64Uri : updateResponse.WrappedData.LatestVersion.Install32Uri;
                         //append version to file name
-                        var fileName = (AddIn.GetRalvoNorApplication().Is64BitAddin ? Resources.AddinName64BitPacked : Resources.AddinName32BitPacked).Replace("packed.xll", updateRequestTask.WrappedData.LatestVersion.Id + "_packed.zip");
+                        var fileName = (AddIn.GetRalvoNorApplication().Is64BitAddin ? Resources.AddinName64BitPacked : Resources.AddinName32BitPacked).Replace("packed.xll", updateResponse.WrappedData.LatestVersion.Id + "_packed.zip");
 
                         // the version id becomes part of the file name, so it must not carry any path parts
                         if (fileName.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
                         {
-                            _commonLogger.Error($"Failure in UpdateAddIn: invalid add-in version id '{updateRequestTask.WrappedData.LatestVersion.Id}'");
+                            _commonLogger.Error($"Failure in UpdateAddIn: invalid add-in version id '{updateResponse.WrappedData.LatestVersion.Id}'");
                             return;
                         }
 
@@ -301,7 +299,7 @@ namespace RalvoNor.Addin.Excel
                         {
                             //update registry so that user can't do this twice - removed when the addin is integrity checked
                             UpdateRegistryKey(Resources.RegistryOldAddinGuidKey, GetRegistryKey(Resources.RegistryAddinGuidKey) ?? string.Empty);
-                            UpdateRegistryKey(Resources.RegistryAddinGuidKey, updateRequestTask.WrappedData.LatestVersion.Id);
+                            UpdateRegistryKey(Resources.RegistryAddinGuidKey, updateResponse.WrappedData.LatestVersion.Id);
                             DeleteRegistryKey(Resources.UpdateDialogRegistryKey);
 
                             ExcelAsyncUtil.QueueAsMacro(delegate
