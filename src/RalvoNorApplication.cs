@@ -209,8 +209,8 @@ namespace RalvoNor.Addin.Excel
                 }
                 else
                 {
-                    var lf = new GenericWindow();
-                    lf.StartGenericWindowForAuthentication(AddIn.GetRalvoNorApplication(), apiProcess);
+                    var loginWindow = new GenericWindow();
+                    loginWindow.StartGenericWindowForAuthentication(AddIn.GetRalvoNorApplication(), apiProcess);
                     if (UserAuthentication.UserIsAuthenticated)
                     {
                         currentApplication.UserAuthentication.GetLogInDialogOpen = false;
@@ -570,9 +570,9 @@ namespace RalvoNor.Addin.Excel
 
                 model.SaveCopyAs(copyPath);
 
-                var mode = model.Saved;
+                var wasSaved = model.Saved;
                 app.Calculation = XlCalculation.xlCalculationManual;
-                model.Saved = mode;
+                model.Saved = wasSaved;
                 var workbook = app.Workbooks.Open(copyPath);
                 foreach (Worksheet worksheet in workbook.Worksheets)
                 {
