@@ -126,6 +126,6 @@ internal class Authentication
         UserIsAuthenticated = false;
         AuthenticationToken = null;
         // TryRemove tolerates a missing Token header, so logging out twice does not throw.
-        CurrentRequestHeaders.TryRemove("Token", out var outValue);
+        CurrentRequestHeaders.TryRemove("Token", out _);
     }
 }
