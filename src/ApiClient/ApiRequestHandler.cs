@@ -537,7 +537,7 @@ namespace RalvoNor.Addin.Excel.ApiClient
         {
             var request = new ApiRequestAddinVersion()
             {
-                CurrentVersionGuid = "7395468C-7D63-410C-8ADA-897310B63EBC", CurrentNetVersion = AddIn.GetRalvoNorApplication().GetCurrentNetVersion()
+                CurrentVersionGuid = RalvoNorApplication.AddinVersionGuid, CurrentNetVersion = AddIn.GetRalvoNorApplication().GetCurrentNetVersion()
             };
             var json = JsonConvert.SerializeObject(request);
             var url = ApiRequestSettings.VersionCheckUrl;
