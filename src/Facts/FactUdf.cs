@@ -192,12 +192,12 @@ public static class FactUdf
 
         var iSApp = AddIn.GetRalvoNorApplication();
 
-        var excelBookName = (string)XlCall.Excel(XlCall.xlSheetNm, excref);
+        var sheetName = (string)XlCall.Excel(XlCall.xlSheetNm, excref);
 
-        var brr = iSApp.WorkbookNameRegex.Match(excelBookName);
+        var workbookNameMatch = iSApp.WorkbookNameRegex.Match(sheetName);
 
         // Group 1 of the match is taken as the book name; a failed match yields an empty name.
-        var name = brr.Groups[1].Value;
+        var name = workbookNameMatch.Groups[1].Value;
 
         // Calls from a workbook that is still opening are held off so the service is not called
         // during the opening recalculation.
