@@ -37,10 +37,10 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions._13FScreen
             var ret = FactUdf.HandleFunctionWizardAndNoAuthentication(myCaller);
             if (ret != null) return ret;
 
-            var excelBookName = (string?) XlCall.Excel(XlCall.xlSheetNm, myCaller);
+            var sheetName = (string?) XlCall.Excel(XlCall.xlSheetNm, myCaller);
             // Only capture group 1 of the sheet name is used as the workbook key for batching; a
             // failed match gives an empty name.
-            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(excelBookName!).Groups[1]
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName!).Groups[1]
                 .Value;
 
             // Order must match the request constructor: ticker, screen ID, quarter.

@@ -37,10 +37,10 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions._13FScreen
             var ret = FactUdf.HandleFunctionWizardAndNoAuthentication(myCaller);
             if (ret != null) return ret;
 
-            var excelBookName = (string?) XlCall.Excel(XlCall.xlSheetNm, myCaller);
+            var sheetName = (string?) XlCall.Excel(XlCall.xlSheetNm, myCaller);
             // Group 1 of the match is the batch key; a sheet name that fails to match yields an
             // empty string.
-            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(excelBookName!).Groups[1]
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName!).Groups[1]
                 .Value;
 
             // Position matters: the three values map onto the request constructor as ticker,

@@ -33,8 +33,8 @@ namespace RalvoNor.Addin.Excel.Facts.UDFDefinitions._13FScreen
             // Stops before any batching when the wizard or authentication check supplies a value.
             if (ret != null) return ret;
 
-            var excelBookName = (string?) XlCall.Excel(XlCall.xlSheetNm, myCaller);
-            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(excelBookName!).Groups[1]
+            var sheetName = (string?) XlCall.Excel(XlCall.xlSheetNm, myCaller);
+            var workbookName = AddIn.GetRalvoNorApplication().WorkbookNameRegex.Match(sheetName!).Groups[1]
                 .Value;
 
             // No ticker here: only screen ID then quarter, matching the two-value request
